@@ -83,7 +83,7 @@ namespace ZENMEZO.Core.Helpers.Quartz
                 }
                 var job = jobBuilder.Build();
 
-                m_scheduler.ScheduleJob(job, trigger);
+                m_scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
                 // The key is recorded only after ScheduleJob returns. If scheduling throws, for
                 // example on a duplicate name in the group, nothing is recorded.
                 m_jobKeyList.Add(job.Key);
@@ -118,7 +118,7 @@ namespace ZENMEZO.Core.Helpers.Quartz
                 }
                 var job = jobBuilder.Build();
 
-                m_scheduler.ScheduleJob(job, trigger);
+                m_scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
                 m_jobKeyList.Add(job.Key);
             }
         }
@@ -136,7 +136,7 @@ namespace ZENMEZO.Core.Helpers.Quartz
                         m_cancellation.Cancel();
                     }
 
-                    m_scheduler.DeleteJobs(m_jobKeyList);
+                    m_scheduler.DeleteJobs(new List<JobKey>(m_jobKeyList)).GetAwaiter().GetResult();
                 }
                 m_disposed = true;
             }
@@ -182,7 +182,7 @@ namespace ZENMEZO.Core.Helpers.Quartz
                                     .OfType<NoOpJob>()
                                     .Build();
 
-                m_scheduler.ScheduleJob(job, trigger);
+                m_scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
                 m_jobKeyList.Add(job.Key);
             }
         }
@@ -193,7 +193,7 @@ namespace ZENMEZO.Core.Helpers.Quartz
             {
                 // Only the trigger is removed. Its key equals the job name, because jobs and
                 // triggers are created with the same identity.
-                m_scheduler.UnscheduleJob(new TriggerKey(jobName, jobGroup ?? m_groupName));
+                m_scheduler.UnscheduleJob(new TriggerKey(jobName, jobGroup ?? m_groupName)).GetAwaiter().GetResult();
             }
         }
     }

@@ -1,5 +1,7 @@
 using TaldaNo.Connector.Core;
 using Quartz;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace ZENMEZO.Core.Helpers.Quartz
 {
@@ -21,22 +23,25 @@ namespace ZENMEZO.Core.Helpers.Quartz
         {
         }
 
-        public void JobExecutionVetoed(IJobExecutionContext context)
+        public Task JobExecutionVetoed(IJobExecutionContext context, CancellationToken cancellationToken = default(CancellationToken))
         {
+            return Task.CompletedTask;
         }
 
         /// <summary>
         /// Clearing before and after each run stops pooled worker threads from carrying context
         /// from one job to the next.
         /// </summary>
-        public void JobToBeExecuted(IJobExecutionContext context)
+        public Task JobToBeExecuted(IJobExecutionContext context, CancellationToken cancellationToken = default(CancellationToken))
         {
             ThreadContext.Clear();
+            return Task.CompletedTask;
         }
 
-        public void JobWasExecuted(IJobExecutionContext context, JobExecutionException jobException)
+        public Task JobWasExecuted(IJobExecutionContext context, JobExecutionException jobException, CancellationToken cancellationToken = default(CancellationToken))
         {
             ThreadContext.Clear();
+            return Task.CompletedTask;
         }
     }
 }

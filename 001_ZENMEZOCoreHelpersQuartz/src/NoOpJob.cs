@@ -1,5 +1,6 @@
 using TaldaNo.Connector.Core;
 using Quartz;
+using System.Threading.Tasks;
 
 namespace ZENMEZO.Core.Helpers.Quartz
 {
@@ -13,7 +14,7 @@ namespace ZENMEZO.Core.Helpers.Quartz
         {
         }
 
-        public void Execute(IJobExecutionContext context)
+        public Task Execute(IJobExecutionContext context)
         {
             ThreadContext.Clear();
             var callback = context.MergedJobDataMap[BackgroundJobManager.TimedJobCallbackPropName];
@@ -31,7 +32,7 @@ namespace ZENMEZO.Core.Helpers.Quartz
             {
                 cancellableCallback(((System.Threading.CancellationToken)context.MergedJobDataMap[BackgroundJobManager.TimedJobCancellationTokenPropName]));
             }
-
+            return Task.CompletedTask;
         }
     }
 }

@@ -231,7 +231,7 @@ namespace ZENMEZO.ServiceModel.Hosting
                     tryLocation = Assembly.GetExecutingAssembly().CodeBase ?? Assembly.GetExecutingAssembly().Location;
                     if (tryLocation != null)
                     {
-                        tryLocation = Path.Combine(Path.GetDirectoryName(tryLocation), dependencyFile);
+                        tryLocation = Path.Combine(Path.GetDirectoryName(new Uri(tryLocation).LocalPath), dependencyFile);
                         s_logger.DebugFormat("File {0} combined with codebase to find: {1}", dependencyFile, tryLocation);
                         dependency = TryLoadDependency(tryLocation);
                     }
@@ -380,8 +380,8 @@ namespace ZENMEZO.ServiceModel.Hosting
 
             if (m_initScheduler)
             {
-                m_scheduler = (new StdSchedulerFactory()).GetScheduler();
-                m_scheduler.Start();
+                m_scheduler = (new StdSchedulerFactory()).GetScheduler().GetAwaiter().GetResult();
+                m_scheduler.Start().GetAwaiter().GetResult();
             }
 
             // Plugins are discovered only when no services were supplied, so a second Start reuses
@@ -458,7 +458,7 @@ namespace ZENMEZO.ServiceModel.Hosting
             InvokeServices((service) => { m_logger.DebugFormat("Stop service {0}, Version: {1}, Assembly: {2}", service.GetType().FullName, service.GetType().Assembly.GetName().Version, service.GetType().Assembly.Location); service.Stop(); });
             // Services are stopped before the scheduler, and waiting for running jobs means this
             // can block until they finish.
-            try { if (m_scheduler != null) { m_scheduler.Shutdown(true); m_scheduler = null; m_logger.Debug("Shut down Job Scheduler successfully."); } }
+            try { if (m_scheduler != null) { m_scheduler.Shutdown(true).GetAwaiter().GetResult(); m_scheduler = null; m_logger.Debug("Shut down Job Scheduler successfully."); } }
             catch (Exception ex) { m_logger.Error("Job Scheduler shut down thrown exception. error = " + ex.Message); }
         }
 

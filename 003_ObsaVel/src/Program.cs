@@ -30,7 +30,7 @@ namespace ObsaVel {
         ServiceName          = "CSEADPwSyncHost",
         DisplayName          = "ZENMEZO Active Directory PW Sync Host",
         Description          = "Synchronises Active Directory Passwords to ZENMEZO Cloud Service.",
-        StartType            = ZENMEZOServiceHost.Mode.Auto,
+        StartType            = ZENMEZOServiceHost.Mode.Automatic,
         Account              = ZENMEZOServiceHost.AccountType.LocalService,
         DefaultLog4netConfig = "ADPWlog4net.config"
       };

@@ -178,7 +178,7 @@ namespace TaldaNo.Connector.Core
             // process bitness. It asks for query-value access only, and the root is always
             // HKEY_LOCAL_MACHINE.
             int result = NativeMethods.RegOpenKeyEx(new IntPtr(NativeMethods.HKEY_LOCAL_MACHINE), keyname, 0, 
-                NativeMethods.KEY_QUERY_VALUE | (type == RegistryType.x64 ? NativeMethods.KEY_WOW64_64KEY : NativeMethods.KEY_WOW64_32KEY),
+                NativeMethods.KEY_QUERY_VALUE | (type == RegistryType.Key64 ? NativeMethods.KEY_WOW64_64KEY : NativeMethods.KEY_WOW64_32KEY),
                 ref parentKeyHandle);
             // On failure the error is only logged and rt stays null, so callers must handle a null
             // return.

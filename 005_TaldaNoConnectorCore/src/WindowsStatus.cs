@@ -1,5 +1,5 @@
 using System;
-using Interop.SafeNativeMethods;
+using static TaldaNo.Connector.Core.Interop.SafeNativeMethods;
 
 
 namespace TaldaNo.Connector.Core

@@ -78,7 +78,7 @@ namespace TaldaNo.Connector.Core.Net
         public static bool IsPrivateIP(String ipAddress)
         {
             // Checks for null input value.  Will return an exception if null.
-            InternalContract.IsNotNullOrWhitespace(ipAddress, "ipAddress");
+            Contract.IsNotNullOrWhitespace(ipAddress, "ipAddress");
 
             //Try to parse the Ip addresss.  This method does not throw an exception if invalid.
             System.Net.IPAddress convertedAdrs = null;
@@ -101,7 +101,7 @@ namespace TaldaNo.Connector.Core.Net
         public static bool IsPrivateIP(System.Net.IPAddress ipAddress)
         {
             // Checks for null input value.  Will return an exception if null.
-            InternalContract.IsNotNull(ipAddress, @"ipAddress");
+            Contract.IsNotNull(ipAddress, @"ipAddress");
 
             if (ipAddress.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6)
             {

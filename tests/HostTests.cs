@@ -1,0 +1,6 @@
+using Xunit;
+
+namespace Security.Tests
+{
+    public class Placeholder { [Fact] public void Builds() { } }
+}
