@@ -1,6 +1,242 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.ServiceProcess;
+using System.Threading;
+using log4net.Appender;
+using log4net.Config;
+using Quartz;
+using Quartz.Impl;
 using Xunit;
+using ZENMEZO.Core.Helpers.Quartz;
+using ZENMEZO.ServiceModel.Hosting;
+using ZENMEZO.ServiceModel.Service;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Security.Tests
 {
-    public class Placeholder { [Fact] public void Builds() { } }
+    internal class RecordingService : ICSEService
+    {
+        public readonly List<string> Calls = new List<string>();
+        public bool PowerAnswer = true;
+        public bool Throws;
+
+        private void Record(string call)
+        {
+            Calls.Add(call);
+            if (Throws) throw new InvalidOperationException(call);
+        }
+
+        public void Start(string[] args) { Record("Start " + string.Join(" ", args)); }
+        public void Stop() { Record("Stop"); }
+        public void Pause() { Record("Pause"); }
+        public void Continue() { Record("Continue"); }
+        public void Shutdown() { Record("Shutdown"); }
+        public bool PowerEvent(PowerChangeEvent powerEvent) { Record("Power " + powerEvent); return PowerAnswer; }
+        public void SessionChange(SessionChangeEvent sessionEvent, int sessionId) { Record("Session " + sessionEvent); }
+        public void WebEvent(WebEvent eventType, object sender, EventArgs args) { Record("Web"); }
+    }
+
+    public class HostTests
+    {
+        private static readonly MemoryAppender s_log = new MemoryAppender();
+        private static readonly string s_outputDir = Path.GetDirectoryName(new Uri(typeof(HostTests).Assembly.CodeBase).LocalPath);
+        private static readonly string s_config = s_outputDir.Contains("Release") ? "Release" : "Debug";
+        private static readonly string s_exampleDir = Path.GetFullPath(Path.Combine(s_outputDir, "..", "..", "..", "..", "examples", "bin", s_config, "net48"));
+        private static readonly string s_exeDir = Path.GetFullPath(Path.Combine(s_outputDir, "..", "..", "..", "..", "003_ObsaVel", "bin", s_config, "net48"));
+
+        static HostTests()
+        {
+            BasicConfigurator.Configure(s_log);
+        }
+
+        private static string[] Messages()
+        {
+            return s_log.GetEvents().Select(e => e.LoggerName + ": " + e.RenderedMessage).ToArray();
+        }
+
+        [Fact]
+        public void LoadsThePluginFromAFolderAndFansOutTheLifecycle()
+        {
+            s_log.Clear();
+            var host = new ZENMEZOServiceHost { AutoConfigureLog4Net = false };
+            host.AddPluginDirectory(s_exampleDir);
+            host.Start(new[] { "a=1" });
+            host.Pause();
+            host.Continue();
+            Assert.True(host.PowerEvent(PowerBroadcastStatus.BatteryLow));
+            host.Stop();
+
+            Assert.Equal(new[] { "ZENMEZO.Examples.ExamplePlugin" }, host.LoadedPlugins);
+            var plugin = Messages().Where(m => m.StartsWith("ExamplePlugin: ") && !m.EndsWith("Heartbeat")).ToArray();
+            Assert.Equal(new[] { "Start(a=1)", "Pause()", "Continue()", "PowerEvent(BatteryLow)", "Stop()" }, plugin.Select(m => m.Substring(15)));
+            // The core's loggers write through log4net once the host is made.
+            Assert.Contains(Messages(), m => m.StartsWith("PluginFactory:") && m.Contains("Plugin instance loaded: ZENMEZO.Examples.ExamplePlugin"));
+        }
+
+        [Fact]
+        public void AFailingPluginDoesNotKeepTheOthersFromAnEvent()
+        {
+            var failing = new RecordingService { Throws = true };
+            var good = new RecordingService();
+            var host = new ZENMEZOServiceHost { AutoConfigureLog4Net = false, Services = new List<ICSEService> { failing, good } };
+
+            host.Start(new[] { "x" });
+            host.Stop();
+            host.Shutdown();
+            Assert.Equal(new[] { "Start x", "Stop", "Shutdown" }, good.Calls);
+            Assert.Equal(3, failing.Calls.Count);
+
+            // Asked to throw, Start stops at the first failing plug-in.
+            Assert.Throws<InvalidOperationException>(() => host.Start(new[] { "y" }, true));
+            Assert.Equal(3, good.Calls.Count);
+        }
+
+        [Fact]
+        public void PowerEventAnswersFalseWhenAnyPluginRefuses()
+        {
+            var refusing = new RecordingService { PowerAnswer = false };
+            var agreeing = new RecordingService();
+            var host = new ZENMEZOServiceHost { Services = new List<ICSEService> { refusing, agreeing } };
+
+            Assert.False(host.PowerEvent(PowerBroadcastStatus.QuerySuspend));
+            Assert.True(new ZENMEZOServiceHost { Services = new List<ICSEService> { agreeing } }.PowerEvent(PowerBroadcastStatus.OemEvent));
+            Assert.Equal(new[] { "Power QuerySuspend" }, refusing.Calls);
+            Assert.Equal(new[] { "Power QuerySuspend", "Power OEMEvent" }, agreeing.Calls);
+        }
+
+        [Fact]
+        public void InitSchedulerStartsQuartzWithTheHostAndShutsItDownOnStop()
+        {
+            var host = new ZENMEZOServiceHost { AutoConfigureLog4Net = false, InitScheduler = true, Services = new List<ICSEService> { new RecordingService() } };
+            host.Start(new string[0]);
+            IScheduler scheduler = new StdSchedulerFactory().GetScheduler().GetAwaiter().GetResult();
+            Assert.True(scheduler.IsStarted);
+            host.Stop();
+            Assert.True(scheduler.IsShutdown);
+        }
+
+        [Fact]
+        public void ProgramRunsHeadlessWithThePluginAndInstallsAsFarAsMonoGoes()
+        {
+            var output = RunProgram(TimeSpan.FromSeconds(8), "startMode=NonInteractive", "pluginDir=" + s_exampleDir, "b=2");
+            Assert.Contains("ExamplePlugin - Start(startMode=NonInteractive pluginDir=" + s_exampleDir + " b=2)", output);
+            Assert.Contains("ExamplePlugin - Heartbeat", output);
+
+            // install and uninstall run to their end (Mono's installer changes nothing); no
+            // argument under a plain start hands over to the service manager.
+            Assert.Equal(string.Empty, RunProgram(TimeSpan.FromSeconds(30), "install").Trim());
+            Assert.Equal(string.Empty, RunProgram(TimeSpan.FromSeconds(30), "uninstall").Trim());
+            Assert.Contains("mono-service", RunProgram(TimeSpan.FromSeconds(30)));
+        }
+
+        private static string RunProgram(TimeSpan wait, params string[] args)
+        {
+            var info = new ProcessStartInfo("mono", "ObsaVel.exe " + string.Join(" ", args))
+            {
+                WorkingDirectory = s_exeDir,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            using (var process = Process.Start(info))
+            {
+                var output = process.StandardOutput.ReadToEndAsync();
+                var error = process.StandardError.ReadToEndAsync();
+                if (!process.WaitForExit((int)wait.TotalMilliseconds))
+                {
+                    process.Kill();
+                    process.WaitForExit();
+                }
+                return output.Result + error.Result;
+            }
+        }
+    }
+
+    public class OneShotJob : IJob
+    {
+        public static int Runs;
+
+        public System.Threading.Tasks.Task Execute(IJobExecutionContext context)
+        {
+            Interlocked.Increment(ref Runs);
+            return System.Threading.Tasks.Task.CompletedTask;
+        }
+    }
+
+    public class BackgroundJobManagerTests : IDisposable
+    {
+        private readonly IScheduler m_scheduler;
+
+        public BackgroundJobManagerTests()
+        {
+            m_scheduler = new StdSchedulerFactory(new NameValueCollection
+            {
+                { "quartz.scheduler.instanceName", "test" + Guid.NewGuid().ToString("N") },
+                { "quartz.threadPool.threadCount", "4" },
+            }).GetScheduler().GetAwaiter().GetResult();
+            m_scheduler.Start().GetAwaiter().GetResult();
+        }
+
+        public void Dispose()
+        {
+            m_scheduler.Shutdown(false).GetAwaiter().GetResult();
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(10))
+            {
+                Thread.Sleep(20);
+            }
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public void RunsRecurringAndCancellableCallbacksAndJobClasses()
+        {
+            int recurring = 0;
+            var cancelled = new ManualResetEventSlim();
+            OneShotJob.Runs = 0;
+            var manager = new BackgroundJobManager(m_scheduler, "callbacks");
+            manager.AddInfiniteJob("tick", TimeSpan.FromMilliseconds(50), () => Interlocked.Increment(ref recurring));
+            manager.AddInfiniteJob("wait", TimeSpan.FromHours(1), DateTime.UtcNow, token => { if (token.WaitHandle.WaitOne(10000)) cancelled.Set(); });
+            manager.AddJob<OneShotJob>("once");
+            WaitFor(() => recurring >= 3 && OneShotJob.Runs == 1);
+
+            manager.StopJob("tick");
+            Assert.False(m_scheduler.CheckExists(new JobKey("tick", "callbacks_group")).GetAwaiter().GetResult());
+            int afterStop = recurring;
+            Thread.Sleep(200);
+            Assert.Equal(afterStop, recurring);
+
+            manager.AddInfiniteJob<OneShotJob>("again", TimeSpan.FromMilliseconds(50));
+            WaitFor(() => OneShotJob.Runs >= 3);
+
+            manager.Dispose();
+            Assert.True(cancelled.Wait(5000));
+        }
+
+        [Fact]
+        public void DisposeRemovesOnlyItsOwnJobsAndADuplicateNameRecordsNothing()
+        {
+            var mine = new BackgroundJobManager(m_scheduler, "mine");
+            var other = new BackgroundJobManager(m_scheduler, "other");
+            mine.AddInfiniteJob("job", TimeSpan.FromHours(1), () => { }, "shared");
+            other.AddInfiniteJob("kept", TimeSpan.FromHours(1), () => { }, "shared");
+
+            Assert.Throws<ObjectAlreadyExistsException>(() => other.AddInfiniteJob("job", TimeSpan.FromHours(1), () => { }, "shared"));
+            other.Dispose();
+            Assert.True(m_scheduler.CheckExists(new JobKey("job", "shared")).GetAwaiter().GetResult());
+            Assert.False(m_scheduler.CheckExists(new JobKey("kept", "shared")).GetAwaiter().GetResult());
+
+            mine.Dispose();
+            Assert.False(m_scheduler.CheckExists(new JobKey("job", "shared")).GetAwaiter().GetResult());
+        }
+    }
 }
