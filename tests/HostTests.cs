@@ -121,38 +121,44 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void ProgramRunsHeadlessWithThePluginAndInstallsAsFarAsMonoGoes()
+        public void ProgramRunsHeadlessOnATerminalAndUnderTheServiceManager()
         {
-            var output = RunProgram(TimeSpan.FromSeconds(8), "startMode=NonInteractive", "pluginDir=" + s_exampleDir, "b=2");
-            Assert.Contains("ExamplePlugin - Start(startMode=NonInteractive pluginDir=" + s_exampleDir + " b=2)", output);
-            Assert.Contains("ExamplePlugin - Heartbeat", output);
+            string plugin = "pluginDir=" + s_exampleDir;
+            var headless = Run("timeout 8 mono ObsaVel.exe startMode=NonInteractive " + plugin + " b=2");
+            Assert.Contains("ExamplePlugin - Start(startMode=NonInteractive " + plugin + " b=2)", headless);
+            Assert.Contains("ExamplePlugin - Heartbeat", headless);
 
-            // install and uninstall run to their end (Mono's installer changes nothing); no
-            // argument under a plain start hands over to the service manager.
-            Assert.Equal(string.Empty, RunProgram(TimeSpan.FromSeconds(30), "install").Trim());
-            Assert.Equal(string.Empty, RunProgram(TimeSpan.FromSeconds(30), "uninstall").Trim());
-            Assert.Contains("mono-service", RunProgram(TimeSpan.FromSeconds(30)));
+            // A real terminal through script(1); Q stops the plug-ins.
+            var console = Run("(sleep 6; printf q; sleep 2) | TERM=xterm script -qfc 'mono ObsaVel.exe startMode=Interactive " + plugin + "' /dev/null");
+            Assert.Matches("(?s)Start\\(startMode=Interactive.*Press CTRL\\+C.*Heartbeat.*Stop\\(\\)", console);
+
+            // mono-service stands in for the service control manager: USR1 pauses, USR2 continues, TERM stops.
+            string lockFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            var service = Run("mono-service --no-daemon -l:" + lockFile + " ObsaVel.exe " + plugin + " & sleep 6; kill -USR1 $(cat " + lockFile + "); sleep 1; kill -USR2 $(cat " + lockFile + "); sleep 1; kill $(cat " + lockFile + "); wait");
+            Assert.Matches("(?s)Start\\(" + plugin + "\\).*Pause\\(\\).*Continue\\(\\).*Stop\\(\\)", service);
         }
 
-        private static string RunProgram(TimeSpan wait, params string[] args)
+        [Fact]
+        public void InstallAndUninstallRunToTheirEndAndAPlainStartGoesToTheServiceManager()
         {
-            var info = new ProcessStartInfo("mono", "ObsaVel.exe " + string.Join(" ", args))
+            // Mono's installer changes nothing, so install and uninstall end quietly.
+            Assert.Equal(string.Empty, Run("mono ObsaVel.exe install && mono ObsaVel.exe uninstall").Trim());
+            Assert.Contains("mono-service", Run("mono ObsaVel.exe"));
+        }
+
+        private static string Run(string command)
+        {
+            var info = new ProcessStartInfo("bash", "-c \"(" + command.Replace("\"", "\\\"") + ") 2>&1\"")
             {
                 WorkingDirectory = s_exeDir,
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
-                RedirectStandardError = true,
             };
             using (var process = Process.Start(info))
             {
-                var output = process.StandardOutput.ReadToEndAsync();
-                var error = process.StandardError.ReadToEndAsync();
-                if (!process.WaitForExit((int)wait.TotalMilliseconds))
-                {
-                    process.Kill();
-                    process.WaitForExit();
-                }
-                return output.Result + error.Result;
+                var output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
             }
         }
     }
