@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using UUIDNext;
 
 namespace TaldaNo.Connector.Core.Interfaces.WebDAV
 {
@@ -7,13 +8,13 @@ namespace TaldaNo.Connector.Core.Interfaces.WebDAV
     {
         public static Guid GetFileETagGuid(string filePath)
         {
-            return GuidUtility.Create(GuidUtility.UrlNamespace, filePath);
+            return Uuid.NewNameBased(Uuid.Namespace.URL, filePath);
         }
 
         public static string GetFileETag(string filePath)
         {
             // Returns the string form of GetFileETagGuid for the same path.
-            return GuidUtility.Create(GuidUtility.UrlNamespace, filePath).ToString();
+            return Uuid.NewNameBased(Uuid.Namespace.URL, filePath).ToString();
         }
     }
 }

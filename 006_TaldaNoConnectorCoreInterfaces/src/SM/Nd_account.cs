@@ -1,0 +1,6 @@
+namespace TaldaNo.Connector.Core.Interfaces.SM
+{
+    public class Nd_account
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace TaldaNo.Connector.Core.Interfaces.SM
+{
+    [Serializable]
+    public class WmiMonitorID
+    {
+    }
+}
