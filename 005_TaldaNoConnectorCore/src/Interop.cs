@@ -13,7 +13,7 @@ using System.Security.Permissions;
 
 namespace TaldaNo.Connector.Core
 {
-    public  static class Interop
+    public  static partial class Interop
     {
         #region Wrapper Methods
 

@@ -84,8 +84,9 @@ namespace TaldaNo.Connector.Core.Net
                     {
                         m_logger.ErrorFormat(@"Error during auth negotiation for new client: {0}", ex);
                         //this connection isn't acceptable, so bring down and clean up this connection;
-                        //it is only added to our list in the else below
+                        //it is only added to our list in the else below, so DropClient does not count it down
                         connection.Disconnect();
+                        Interlocked.Decrement(ref m_connectedClients);
                     }
                     else
                     {
