@@ -263,8 +263,8 @@ namespace TaldaNo.Connector.Core
 				try {
 					// Checked again before removing, because a read or an overwrite may have
 					// refreshed the entry since it was marked. Add and Get do not take the sweep
-					// lock.
-					if (TryGetValue(key, out val) && CacheEntryExpired(val))
+					// lock. Read straight from m_cache, so the check itself refreshes nothing.
+					if (m_cache.TryGetValue(key, out val) && CacheEntryExpired(val))
 					{
 						Remove(key);
 					}

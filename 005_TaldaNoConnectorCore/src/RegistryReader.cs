@@ -191,12 +191,12 @@ namespace TaldaNo.Connector.Core
             if (parentKeyHandle != IntPtr.Zero)
             {
                 new object[] { keyname, type }.Debug();
-                // Wraps the native handle in a RegistryKey through non-public framework
-                // constructors found by name. The true argument makes the handle owned, so
-                // disposing the returned key closes it.
+                // Wraps the native handle in a RegistryKey through framework constructors found
+                // by name (SafeRegistryHandle's is public since .NET 4, RegistryKey's is private).
+                // The true argument makes the handle owned, so disposing the returned key closes it.
                 Type safeRegHandleType = Type.GetType("Microsoft.Win32.SafeHandles.SafeRegistryHandle");
                 var safeRegConstrutor = safeRegHandleType.GetConstructor(
-                    BindingFlags.Instance | BindingFlags.NonPublic, 
+                    BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, 
                     null,
                     new Type[] { typeof(IntPtr), typeof(bool) }, null);
                 object safeHandle = safeRegConstrutor.Invoke(new object[] { parentKeyHandle, true });

@@ -274,7 +274,7 @@ namespace TaldaNo.Connector.Core.Encryption
             using (MemoryStream memory = new MemoryStream())
             {
                 using (ICryptoTransform encryptor = helper.Algorithm.CreateEncryptor(helper.Key.Key, helper.Key.IV))
-                using (CryptoStream cryptoStream = new CryptoStream(memory, encryptor, CryptoStreamMode.Write))
+                using (CryptoStream cryptoStream = new CryptoStream(memory, encryptor, CryptoStreamMode.Write, true))
                 {
                     BinaryWriter cryptoWriter = new BinaryWriter(cryptoStream);
                     if (actualSize > 0)
