@@ -318,9 +318,9 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 
             // m_scope starts as AccessScope.None from GetInstance, so these ORs build the scope
             // from nothing.
-            m_scope |= self ? AccessScope.Self : 0;
-            m_scope |= child ? AccessScope.Child : 0;
-            m_scope |= descendant ? AccessScope.Descends : 0;
+            m_scope |= self ? AccessScope.ThisObjectOnly : 0;
+            m_scope |= child ? AccessScope.Children : 0;
+            m_scope |= descendant ? AccessScope.DescendentsOfChildren : 0;
 
             m_calculatedScope = true;
         }

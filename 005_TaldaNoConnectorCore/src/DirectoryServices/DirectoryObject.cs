@@ -113,7 +113,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 		/// Error code: ERROR_DS_INVALID_DN_SYNTAX.
 		/// </summary>
 		/// <seealso cref="HandleComException(COMException,string)"/>
-		private const int ERROR_DS_INVALID_DN_SYNTAX = unchecked((int) 0x90072032);
+		private const int ERROR_DS_INVALID_DN_SYNTAX = unchecked((int) 0x80072032);
 		/// <summary>
 		/// Error code: ERROR_PASSWORD_NOT_MEET_REQUIREMENT.
 		/// </summary>

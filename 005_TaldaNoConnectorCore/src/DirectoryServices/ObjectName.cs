@@ -232,11 +232,15 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                     // value. The backslash itself is not copied.
                     if (m_dn[i] == ESCAPE_CHAR)
                     {
-                        if (i + 1 >= m_dn.Length - 1)
+                        if (i + 1 >= m_dn.Length)
                         {
                             throw new ArgumentException(SafeFormat.Format("Malformed DN {0}", m_dn));
                         }
                         part.Append(m_dn[++i]);
+                        if (i == m_dn.Length - 1)
+                        {
+                            parts.Add(part.ToString());
+                        }
                     }
                     else if (m_dn[i] == SEPARATOR)
                     {

@@ -7,14 +7,6 @@ using System.Runtime.Serialization;
 using System.Security;
 using System.Security.Permissions;
 using System.Security.Principal;
-using Trinidad.DirectoryServices.ActiveDirectory;
-using Trinidad.GPMC;
-using Trinidad.GPSC;
-using Trinidad.Interfaces;
-using Trinidad.Objects;
-using Trinidad.UI.Window;
-using Trinidad.Utilities.Logger;
-using Trinidad.Utilities.Utility;
 
 namespace TaldaNo.Connector.Core.DirectoryServices.ActiveDirectory
 {
@@ -107,7 +99,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices.ActiveDirectory
                 }
                 catch (TrinidadException e)
                 {
-                    Log.DebugFormat("ディレクトリオブジェクトの RootDSE の取得に失敗しました。IP アドレス : {0}, Message : {1}",
+                    Log.Verbose("ディレクトリオブジェクトの RootDSE の取得に失敗しました。IP アドレス : {0}, Message : {1}",
                         value, e.Message);
                     error = e;
                     ncName = null;
@@ -546,27 +538,27 @@ namespace TaldaNo.Connector.Core.DirectoryServices.ActiveDirectory
             }
             catch (UnauthorizedAccessException e)
             {
-                Log.DebugFormat("DNS 名でトラストリレーションを取得できませんでした。DNS 名: {0}, Message: {1}", DnsRoot, e.Message);
+                Log.Verbose("DNS 名でトラストリレーションを取得できませんでした。DNS 名: {0}, Message: {1}", DnsRoot, e.Message);
             }
             catch (AuthenticationException e)
             {
-                Log.DebugFormat("DNS 名でトラストリレーションを取得できませんでした。DNS 名: {0}, Message: {1}", DnsRoot, e.Message);
+                Log.Verbose("DNS 名でトラストリレーションを取得できませんでした。DNS 名: {0}, Message: {1}", DnsRoot, e.Message);
             }
             catch (ServerNotOperationalException e)
             {
-                Log.DebugFormat("DNS 名でトラストリレーションを取得できませんでした。DNS 名: {0}, Message: {1}", DnsRoot, e.Message);
+                Log.Verbose("DNS 名でトラストリレーションを取得できませんでした。DNS 名: {0}, Message: {1}", DnsRoot, e.Message);
             }
             catch (ActiveDirectoryServerDownException e)
             {
-                Log.DebugFormat("DNS 名でトラストリレーションを取得できませんでした。DNS 名: {0}, Message: {1}", DnsRoot, e.Message);
+                Log.Verbose("DNS 名でトラストリレーションを取得できませんでした。DNS 名: {0}, Message: {1}", DnsRoot, e.Message);
             }
             catch (ActiveDirectoryOperationException e)
             {
-                Log.DebugFormat("DNS 名でトラストリレーションを取得できませんでした。DNS 名: {0}, Message: {1}", DnsRoot, e.Message);
+                Log.Verbose("DNS 名でトラストリレーションを取得できませんでした。DNS 名: {0}, Message: {1}", DnsRoot, e.Message);
             }
             catch (ActiveDirectoryObjectNotFoundException e)
             {
-                Log.DebugFormat("DNS 名でトラストリレーションを取得できませんでした。DNS 名: {0}, Message: {1}", DnsRoot, e.Message);
+                Log.Verbose("DNS 名でトラストリレーションを取得できませんでした。DNS 名: {0}, Message: {1}", DnsRoot, e.Message);
             }
 
             return list;

@@ -1601,10 +1601,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices.ActiveDirectory
 			this.m_domains = (ADDomainDictionary)info.GetValue("ADForest::m_domains", typeof(ADDomainDictionary));
 			this.m_schemaContainer = (DirectoryObject)info.GetValue("ADForest::m_schemaContainer", typeof(DirectoryObject));
 			this.m_configurationContainer = (DirectoryObject)info.GetValue("ADForest::m_configurationContainer", typeof(DirectoryObject));
-			// Reads the value stored under the configuration-container key, so after
-			// deserialization the current site holds the same object as the configuration
-			// container.
-			this.m_currentSite = (DirectoryObject)info.GetValue("ADForest::m_configurationContainer", typeof(DirectoryObject));
+			this.m_currentSite = (DirectoryObject)info.GetValue("ADForest::m_currentSite", typeof(DirectoryObject));
 			// The root domain is read back as serialized; it is not looked up again.
 			this.m_rootDomain = (ADDomain)info.GetValue("ADForest::m_rootDomain", typeof(ADDomain));
 			this.m_functionalityLevel = (FunctionalityLevel)info.GetValue("ADForest::m_functionalityLevel", typeof(FunctionalityLevel));

@@ -217,7 +217,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices.ActiveDirectory
             }
 
             // The new configuration shares the source cache.
-            ADConfiguration newConfig = new ADForest.ConfigurationImpl(data, config.Cache);
+            Configuration newConfig = new ADForest.ConfigurationImpl(data, config.Cache);
             return ADForest.CreateInstance(newConfig);
         }
 
