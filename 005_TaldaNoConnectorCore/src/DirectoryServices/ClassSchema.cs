@@ -180,8 +180,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                 get
                 {
                     this.CheckDisposed();
-                    // ToString on the property value. The result depends on how that value formats
-                    // itself, not on a string cast.
+                    // ToString on the property value gives the same text as a string cast.
                     return m_schemaObject.Properties[AttributeType.DefaultSecurityDescriptor].ToString();
                 }
             }

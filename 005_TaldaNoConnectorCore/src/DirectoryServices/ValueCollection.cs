@@ -338,6 +338,13 @@ namespace TaldaNo.Connector.Core.DirectoryServices {
             return retVal;
         }
 
+        /// <summary>
+        /// The same text as the implicit String conversion, in the current culture.
+        /// </summary>
+        public override String ToString() {
+            return ToString(CultureInfo.CurrentCulture);
+        }
+
         public abstract IEnumerator<Object> GetEnumerator();
         public abstract TypeCode GetTypeCode();
         public abstract void Set(Object value);
@@ -367,13 +374,6 @@ namespace TaldaNo.Connector.Core.DirectoryServices {
         protected abstract Sid[] ToSidArray(IFormatProvider provider);
         public abstract Single ToSingle(IFormatProvider provider);
         public abstract String ToString(IFormatProvider provider);
-
-        /// <summary>
-        /// The same text as the implicit String conversion, in the current culture.
-        /// </summary>
-        public override String ToString() {
-            return ToString(CultureInfo.CurrentCulture);
-        }
         protected abstract String[] ToStringArray(IFormatProvider provider);
         public abstract UInt16 ToUInt16(IFormatProvider provider);
         public abstract UInt32 ToUInt32(IFormatProvider provider);

@@ -16,7 +16,8 @@ namespace TaldaNo.Connector.Core.DirectoryServices.ActiveDirectory
 
         /// <summary>
         /// Gets the domain this controller belongs to: the default naming context of its RootDSE,
-        /// with this controller as the domain's default controller.
+        /// with this controller as the domain's default controller. The DNS name is read from the
+        /// naming context by the managed DN parser, so no name-translation call is made.
         /// </summary>
         public ADDomain Domain
         {
@@ -25,7 +26,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices.ActiveDirectory
                 if (m_domain == null)
                 {
                     string ncName = (string)RootDse.Properties[AttributeType.DefaultNamingContext];
-                    m_domain = ADDomain.CreateInstance(m_ds, ncName, DistinguishedName.Get(ncName).Domain, ServerHostName);
+                    m_domain = ADDomain.CreateInstance(m_ds, ncName, ObjectName._DN.Get(ncName).Domain, ServerHostName);
                 }
                 return m_domain;
             }
