@@ -338,6 +338,13 @@ namespace TaldaNo.Connector.Core.DirectoryServices {
             return retVal;
         }
 
+        /// <summary>
+        /// The same text as the implicit String conversion, in the current culture.
+        /// </summary>
+        public override String ToString() {
+            return ToString(CultureInfo.CurrentCulture);
+        }
+
         public abstract IEnumerator<Object> GetEnumerator();
         public abstract TypeCode GetTypeCode();
         public abstract void Set(Object value);
