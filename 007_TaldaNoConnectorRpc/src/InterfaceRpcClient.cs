@@ -155,7 +155,7 @@ namespace TaldaNo.Connector.Rpc
 						}
 						else
 						{
-							invocation.ReturnValue = invocation.ReturnValue = JsonConvert.DeserializeObject(result.Result.ToString(), invocation.Method.ReturnType);
+							invocation.ReturnValue = invocation.ReturnValue = JsonConvert.DeserializeObject(JsonConvert.SerializeObject(result.Result), invocation.Method.ReturnType);
 						}
 					}
 					else

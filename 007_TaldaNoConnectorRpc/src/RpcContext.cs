@@ -78,7 +78,9 @@ namespace TaldaNo.Connector.Rpc
 		private void FromContext(OperationContext context)
 		{
 			Context = context;
-			SetSecurityContextInfo(context.ServiceSecurityContext);
+			// A binding without security brings no security property; Mono's getter then throws
+			// where .NET returns null, so the property is checked first.
+			SetSecurityContextInfo(context.IncomingMessageProperties?.Security != null ? context.ServiceSecurityContext : null);
 			SetCallerInfo();
 		}
 

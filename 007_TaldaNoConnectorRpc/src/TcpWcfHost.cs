@@ -142,6 +142,7 @@ namespace TaldaNo.Connector.Rpc
 
             Uri serviceAddress = new Uri(listenUri);
             ServiceHost host = new ServiceHost(typeof(TcpWcfHost), serviceAddress);
+            host.AddServiceEndpoint(typeof(IWcfRpc), binding, string.Empty);
 
             return host;
         }

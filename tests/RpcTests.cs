@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using System.Threading;
+using Security.Stubs;
+using TaldaNo.Connector.Rpc;
+using Xunit;
+
+namespace Security.Tests
+{
+    public interface IRpcProbe
+    {
+        int Add(int a, int b);
+        string Echo(string s);
+        Guid Same(Guid g);
+        TimeSpan Twice(TimeSpan t);
+        List<string> Split(string s);
+        void Fail(string message);
+        int Secret();
+        void Fire(string marker);
+    }
+
+    public class RpcProbeController : RpcController, IRpcProbe
+    {
+        internal static readonly ManualResetEventSlim Gate = new ManualResetEventSlim(), Fired = new ManualResetEventSlim();
+        internal static string FiredMarker;
+        public override void Authorize(RpcContext context) { }
+        [RpcCallBehavior(AllowAnonymous = true)] public int Add(int a, int b) => a + b;
+        [RpcCallBehavior(AllowAnonymous = true)] public string Echo(string s) => s;
+        [RpcCallBehavior(AllowAnonymous = true)] public Guid Same(Guid g) => g;
+        [RpcCallBehavior(AllowAnonymous = true)] public TimeSpan Twice(TimeSpan t) => t + t;
+        [RpcCallBehavior(AllowAnonymous = true)] public List<string> Split(string s) => new List<string>(s.Split(','));
+        [RpcCallBehavior(AllowAnonymous = true)] public void Fail(string message) => throw new InvalidOperationException(message);
+        public int Secret() => 42;
+        [RpcCallBehavior(AllowAnonymous = true, FireAndForget = true)]
+        public void Fire(string marker) { Gate.Wait(5000); FiredMarker = marker; Fired.Set(); }
+    }
+
+    /// <summary>One insecure net.tcp host and one REST/BasicHttp stub for all RPC tests.</summary>
+    public sealed class RpcFixture : IDisposable
+    {
+        public readonly string TcpUri = $"net.tcp://127.0.0.1:{FreePort()}/rpc";
+        public readonly RestRpcStub Stub = new RestRpcStub(FreePort(), FreePort());
+        private readonly ServiceHost m_host;
+
+        public RpcFixture()
+        {
+            m_host = TcpWcfHost.GetInsecureServiceHost(TcpUri);
+            m_host.Open();
+        }
+
+        private static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        public void Dispose()
+        {
+            m_host.Close();
+            Stub.Dispose();
+        }
+    }
+
+    public class RpcTests : IClassFixture<RpcFixture>
+    {
+        private readonly RpcFixture m_f;
+        public RpcTests(RpcFixture f) { m_f = f; }
+
+        private void Call(string transport, Action<IRpcProbe> action)
+        {
+            if (transport == "tcp") WcfClient.InsecureTcpRpc(m_f.TcpUri, action);
+            else if (transport == "http") WcfClient.HttpRpc(m_f.Stub.HttpRpcUrl, action);
+            else RestClientEndpoint.ExecuteRestRpc(m_f.Stub.RestUrl, (string)null, action);
+        }
+
+        [Theory, InlineData("tcp"), InlineData("http"), InlineData("rest")]
+        public void ValuesCrossEachTransport(string transport)
+        {
+            var g = Guid.NewGuid();
+            Call(transport, api =>
+            {
+                Assert.Equal(5, api.Add(2, 3));
+                Assert.Equal("2021-03-04T05:06:07", api.Echo("2021-03-04T05:06:07"));
+                Assert.Equal(g, api.Same(g));
+                Assert.Equal(TimeSpan.FromMinutes(3), api.Twice(TimeSpan.FromSeconds(90)));
+                Assert.Equal(new List<string> { "a", "b" }, api.Split("a,b"));
+            });
+        }
+
+        [Fact]
+        public void ErrorsAndAnonymousRuleReachTheCaller()
+        {
+            Call("tcp", api =>
+            {
+                Assert.Equal("boom", Assert.ThrowsAny<Exception>(() => api.Fail("boom")).Message);
+                Assert.Equal("No client credentials supplied", Assert.ThrowsAny<Exception>(() => api.Secret()).Message);
+            });
+        }
+
+        [Fact]
+        public void FireAndForgetReturnsBeforeTheMethodRuns()
+        {
+            Call("tcp", api => api.Fire("fired"));
+            Assert.False(RpcProbeController.Fired.IsSet);
+            RpcProbeController.Gate.Set();
+            Assert.True(RpcProbeController.Fired.Wait(5000));
+            Assert.Equal("fired", RpcProbeController.FiredMarker);
+        }
+
+        [Fact]
+        public void SspiHostCarriesItsEndpoint()
+        {
+            Assert.Single(TcpWcfHost.GetSSPIServiceHost("net.tcp://127.0.0.1:1/rpc").Description.Endpoints);
+        }
+    }
+}
