@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
 using Security.Stubs;
+using TaldaNo.Connector.Core.Data;
 using TaldaNo.Connector.Rpc;
 using Xunit;
 
@@ -20,6 +21,7 @@ namespace Security.Tests
         void Fail(string message);
         int Secret();
         void Fire(string marker);
+        DataEntity Stamp(DataEntity e);
     }
 
     public class RpcProbeController : RpcController, IRpcProbe
@@ -36,6 +38,7 @@ namespace Security.Tests
         public int Secret() => 42;
         [RpcCallBehavior(AllowAnonymous = true, FireAndForget = true)]
         public void Fire(string marker) { Gate.Wait(5000); FiredMarker = marker; Fired.Set(); }
+        [RpcCallBehavior(AllowAnonymous = true)] public DataEntity Stamp(DataEntity e) { e.Set("Seen", e.Get<int>("Count") + 1); return e; }
     }
 
     /// <summary>One insecure net.tcp host and one REST/BasicHttp stub for all RPC tests.</summary>
@@ -83,6 +86,9 @@ namespace Security.Tests
         public void ValuesCrossEachTransport(string transport)
         {
             var g = Guid.NewGuid();
+            var entity = new DataEntity();
+            entity.Set("Name", "n");
+            entity.Set("Count", 2);
             Call(transport, api =>
             {
                 Assert.Equal(5, api.Add(2, 3));
@@ -90,6 +96,10 @@ namespace Security.Tests
                 Assert.Equal(g, api.Same(g));
                 Assert.Equal(TimeSpan.FromMinutes(3), api.Twice(TimeSpan.FromSeconds(90)));
                 Assert.Equal(new List<string> { "a", "b" }, api.Split("a,b"));
+                DataEntity back = api.Stamp(entity);
+                Assert.Equal(new[] { "Name", "Count", "Seen" }, back.PropertyNames);
+                Assert.Equal("n", back.Get<string>("Name"));
+                Assert.Equal(3, back.Get<int>("Seen"));
             });
         }
 
