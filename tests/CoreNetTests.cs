@@ -16,7 +16,7 @@ namespace Security.Tests
 {
     public class CoreNetTests
     {
-        private static int FreePort()
+        internal static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();

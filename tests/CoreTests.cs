@@ -186,6 +186,7 @@ namespace Security.Tests
         {
             var listener = new StringListener();
             Log.Listeners.Add(listener);
+            CoreLogger.Factory = null;  // the default logger, whatever a host test registered
             List<(TracingEventType, string)> seen;
             try
             {

@@ -4,12 +4,16 @@ using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.ServiceModel;
 using System.ServiceProcess;
 using System.Threading;
+using System.Threading.Tasks;
 using log4net.Appender;
 using log4net.Config;
 using Quartz;
 using Quartz.Impl;
+using TaldaNo.Connector.Core.Interfaces;
+using TaldaNo.Connector.Rpc;
 using Xunit;
 using ZENMEZO.Core.Helpers.Quartz;
 using ZENMEZO.ServiceModel.Hosting;
@@ -124,9 +128,18 @@ namespace Security.Tests
         public void ProgramRunsHeadlessOnATerminalAndUnderTheServiceManager()
         {
             string plugin = "pluginDir=" + s_exampleDir;
-            var headless = Run("timeout 8 mono ObsaVel.exe startMode=NonInteractive " + plugin + " b=2");
-            Assert.Contains("ExamplePlugin - Start(startMode=NonInteractive " + plugin + " b=2)", headless);
-            Assert.Contains("ExamplePlugin - Heartbeat", headless);
+            // The example serves IPingable at the rpcUri it is started with.
+            string rpcUri = "rpcUri=net.tcp://127.0.0.1:" + CoreNetTests.FreePort() + "/rpc";
+            var run = Task.Run(() => Run("timeout 10 mono ObsaVel.exe startMode=NonInteractive " + plugin + " " + rpcUri));
+            bool pinged = false;
+            for (int i = 0; i < 100 && !pinged && !run.IsCompleted; i++)
+            {
+                Thread.Sleep(100);
+                try { WcfClient.InsecureTcpRpc<IPingable>(rpcUri.Substring(7), p => pinged = p.Ping()); } catch (System.Net.Sockets.SocketException) { }
+            }
+            Assert.True(pinged);
+            Assert.Contains("ExamplePlugin - Start(startMode=NonInteractive " + plugin + " " + rpcUri + ")", run.Result);
+            Assert.Contains("ExamplePlugin - Heartbeat", run.Result);
 
             // A real terminal through script(1); Q stops the plug-ins.
             var console = Run("(sleep 6; printf q; sleep 2) | TERM=xterm script -qfc 'mono ObsaVel.exe startMode=Interactive " + plugin + "' /dev/null");

@@ -44,23 +44,14 @@ namespace Security.Tests
     /// <summary>One insecure net.tcp host and one REST/BasicHttp stub for all RPC tests.</summary>
     public sealed class RpcFixture : IDisposable
     {
-        public readonly string TcpUri = $"net.tcp://127.0.0.1:{FreePort()}/rpc";
-        public readonly RestRpcStub Stub = new RestRpcStub(FreePort(), FreePort());
+        public readonly string TcpUri = $"net.tcp://127.0.0.1:{CoreNetTests.FreePort()}/rpc";
+        public readonly RestRpcStub Stub = new RestRpcStub(CoreNetTests.FreePort(), CoreNetTests.FreePort());
         private readonly ServiceHost m_host;
 
         public RpcFixture()
         {
             m_host = TcpWcfHost.GetInsecureServiceHost(TcpUri);
             m_host.Open();
-        }
-
-        private static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
         }
 
         public void Dispose()
