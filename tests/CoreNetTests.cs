@@ -94,6 +94,25 @@ namespace Security.Tests
             {
                 server.Stop();
             }
+
+            // A new-connection callback that turns each client away brings the count back to 0, not below.
+            port = FreePort();
+            server = new AsyncTcpSslServer(new IPEndPoint(IPAddress.Loopback, port), c => c.Disconnect(), cert);
+            server.Start();
+            try
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    var client = AsyncTcpSslClient.BlockingConnect("127.0.0.1", port, "localhost", (s, c, ch, e) => true);
+                    try { Assert.Equal(0, client.SslStream.Read(new byte[1], 0, 1)); } catch (IOException) { }
+                }
+                Thread.Sleep(300);
+                Assert.Equal(0, server.ClientCount);
+            }
+            finally
+            {
+                server.Stop();
+            }
         }
 
         [Fact]

@@ -75,6 +75,9 @@ namespace TaldaNo.Connector.Core.Net
                 //set the cert remote validation method for the TLS negotiation process
                 connection.RemoteValidationCallback = ClientValidationCallback;
 
+                //set once the connection is in our list; from then on DropClient counts it down
+                Boolean added = false;
+
                 //start the ssl server authentication here,
                 //this one isn't fully connected until the SSL/TLS negotiation
                 connection.BeginAuthenticateAsServer(m_serverCertificate, ex =>
@@ -84,15 +87,16 @@ namespace TaldaNo.Connector.Core.Net
                     {
                         m_logger.ErrorFormat(@"Error during auth negotiation for new client: {0}", ex);
                         //this connection isn't acceptable, so bring down and clean up this connection;
-                        //it is only added to our list in the else below, so DropClient does not count it down
+                        //one never added to our list is not counted down by DropClient
                         connection.Disconnect();
-                        Interlocked.Decrement(ref m_connectedClients);
+                        if (!added) Interlocked.Decrement(ref m_connectedClients);
                     }
                     else
                     {
                         lock(m_clientsList) {
                             //add this client to the server's list
                             m_clientsList.Add(connection);
+                            added = true;
                         }
 
                         if (m_newSslConnectionCallback != null)
