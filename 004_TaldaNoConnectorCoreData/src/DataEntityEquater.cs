@@ -67,16 +67,9 @@ namespace TaldaNo.Connector.Core.Data
 
             foreach (var propName in propNames)
             {
-                var nameHash = propName.GetHashCode();
-                var val = entity.Get<object>(propName);
-                if (val != null)
-                {
-                    var valHash = val.GetHashCode();
-                    // A null value adds only its name's hash, so a null field and an absent field
-                    // hash alike, just as Equals treats them alike.
-                    nameHash ^= valHash;
-                }
-                hashCode ^= nameHash;
+                // Values do not add to the hash, since Equals lets differently typed values
+                // that convert to each other match, and their raw hashes differ.
+                hashCode ^= propName.GetHashCode();
             }
 
             return hashCode;
