@@ -172,8 +172,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
             foreach (var curSid in sids)
                 sidList.Add(new SecurityIdentifier(curSid.ToString()));
 
-            m_sids = sidList.ToArray();
-            return this;
+            return ForPrincipals(sidList.ToArray());
         }
 
         internal virtual AccessQuery ForPrincipals(SecurityIdentifier[] sids)
@@ -273,10 +272,15 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                 var inheritedObjectType = inheritedObjectTypes[index];
                 var scope = scopes[index];
 
-                // For an owner, any right containing one of the implicit owner bits is skipped
-                // entirely, even if it also carries other bits.
+                // For an owner, the implicit owner bits of a right are granted and only its
+                // other bits are checked.
                 if (!isOwner || (right & implicitOwnerRights) == 0)
                     allowed = allowed && AccessCheck(right, m_objectClassType, objectType, inheritedObjectType,
+                        scope,
+                        aces);
+                else if ((right & ~implicitOwnerRights) != 0)
+                    allowed = allowed && AccessCheck(right & ~implicitOwnerRights, m_objectClassType, objectType,
+                        inheritedObjectType,
                         scope,
                         aces);
 
@@ -467,8 +471,8 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                     var eachRightExpanded =
                         AccessRight.ExpandPropertySet(eachRight, objectType, inheritedObjectType, scope);
 
-                    // Expanded queries share no owner, self SID or class type, so owner rights and
-                    // class matching do not apply to them.
+                    // Expanded queries get their owner, self SID and class type when the compound
+                    // query is placed on an object.
                     generalPart.Add(new AccessQuery
                     {
                         m_right = eachRightExpanded
@@ -583,14 +587,14 @@ namespace TaldaNo.Connector.Core.DirectoryServices
             }
 
             /// <summary>
-            /// Sub-queries get this object's ACEs but not its owner, self SID or class type.
+            /// Sub-queries get this object's ACEs, owner, self SID and class type.
             /// </summary>
             internal override AccessQuery OnObject(DirectoryObject entry)
             {
                 base.OnObject(entry);
 
                 foreach (var query in m_subQueries)
-                    query.SetAce(base.Aces);
+                    query.OnObject(entry);
 
                 return this;
             }
