@@ -589,10 +589,10 @@ namespace TaldaNo.Connector.Core.DirectoryServices
         /// <returns>An integer representing the hashcode</returns>
         public override int GetHashCode()
         {
-            long result = base.GetHashCode();
+            long result = 0;
 
             // The value is ~(-1 << 29), which is 2^29 - 1 = 536870911. Sets with more entries than
-            // that hash only the base value.
+            // that hash to zero.
             const long maxValue = (long)~(-1 << 29);
 
             if (Rights.Length <= maxValue)
