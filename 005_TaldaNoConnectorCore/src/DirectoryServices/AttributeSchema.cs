@@ -250,9 +250,8 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                 AttributeType type = this.m_schemaObject.DirectoryService.GetAttributeType(this.Name);
                 if(type == null)
                     throw new NotImplementedException(Resources.ERROR_NOT_IMPLEMENTED_EXCEPTION);
-                // The result of type.IsValid is discarded; this method returns the initial value
-                // of isValid.
-                type.IsValid(value);
+                // The result of type.IsValid is returned as the result of this method.
+                isValid = type.IsValid(value);
 
                 return isValid;
             }
