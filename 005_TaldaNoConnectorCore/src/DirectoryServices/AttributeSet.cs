@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace TaldaNo.Connector.Core.DirectoryServices
 {
@@ -109,19 +110,19 @@ namespace TaldaNo.Connector.Core.DirectoryServices
         /// </summary>
         private static void Bind()
         {
-            // The tables are assigned before they are filled, so a reader that sees a non-null
-            // table while another thread is binding may find it still partly filled.
+            // The tables are filled in locals and assigned only once complete, so a reader that
+            // sees a non-null table always finds it fully filled.
             lock (g_lock)
             {
                 // create dictionaries clear values
-                m_attributeSetTable = new Dictionary<AttributeSetType, AttributeSet>();
-                m_objectTypeTable = new Dictionary<Guid, AttributeSet>();
+                var attributeSetTable = new Dictionary<AttributeSetType, AttributeSet>();
+                var objectTypeTable = new Dictionary<Guid, AttributeSet>();
 
                 #region Create AttributeSet: Unknown
                 //                                               internal/unknown set - might contain exchange data
                 AttributeSet tmp = new AttributeSet() { m_type = AttributeSetType.Unknwon, m_displayName = "--unknown--", m_typeGuid = System.Guid.Empty };
-                m_attributeSetTable.Add(tmp.m_type, tmp);
-                m_objectTypeTable.Add(tmp.m_typeGuid, tmp);
+                attributeSetTable.Add(tmp.m_type, tmp);
+                objectTypeTable.Add(tmp.m_typeGuid, tmp);
                 #endregion
 
                 #region Create AttributeSet: General Information
@@ -130,48 +131,48 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                 tmp.m_members.Add(AttributeType.ObjectSid);
                 tmp.m_members.Add(AttributeType.SamAccountName);
                 tmp.m_members.Add(AttributeType.Uid);
-                m_attributeSetTable.Add(tmp.m_type, tmp);
-                m_objectTypeTable.Add(tmp.m_typeGuid, tmp);
+                attributeSetTable.Add(tmp.m_type, tmp);
+                objectTypeTable.Add(tmp.m_typeGuid, tmp);
                 #endregion
 
                 #region Create AttributeSet: User Account Restrictions
                 tmp = new AttributeSet() { m_type = AttributeSetType.UserAccountRestrcitions, m_displayName = "Account Restrictions", m_typeGuid = new Guid("4c164200-20c0-11d0-a768-00aa006e0529") };
                 tmp.m_members.Add(AttributeType.UserAccountControl);
-                m_attributeSetTable.Add(tmp.m_type, tmp);
-                m_objectTypeTable.Add(tmp.m_typeGuid, tmp);
+                attributeSetTable.Add(tmp.m_type, tmp);
+                objectTypeTable.Add(tmp.m_typeGuid, tmp);
                 #endregion
 
                 #region Create AttributeSet: User Logon
                 // Logon, Personal, Email and Web sets are registered with no members, so Contains
                 // is always false for them.
                 tmp = new AttributeSet() { m_type = AttributeSetType.UserLogon, m_displayName = "Logon Information", m_typeGuid = new Guid("5f202010-79a5-11d0-9020-00c04fc2d4cf") };
-                m_attributeSetTable.Add(tmp.m_type, tmp);
-                m_objectTypeTable.Add(tmp.m_typeGuid, tmp);
+                attributeSetTable.Add(tmp.m_type, tmp);
+                objectTypeTable.Add(tmp.m_typeGuid, tmp);
                 #endregion
 
                 #region Create AttributeSet: Membership
                 tmp = new AttributeSet() { m_type = AttributeSetType.Membership, m_displayName = "GroupMembership", m_typeGuid = new Guid("bc0ac240-79a9-11d0-9020-00c04fc2d4cf") };
                 tmp.m_members.Add(AttributeType.Member);
-                m_attributeSetTable.Add(tmp.m_type, tmp);
-                m_objectTypeTable.Add(tmp.m_typeGuid, tmp);
+                attributeSetTable.Add(tmp.m_type, tmp);
+                objectTypeTable.Add(tmp.m_typeGuid, tmp);
                 #endregion
 
                 #region Create AttributeSet: Personal Information
                 tmp = new AttributeSet() { m_type = AttributeSetType.PersonalInformation, m_displayName = "Personal Information", m_typeGuid = new Guid("77b5b886-944a-11d1-aebd-0000f80367c1") };
-                m_attributeSetTable.Add(tmp.m_type, tmp);
-                m_objectTypeTable.Add(tmp.m_typeGuid, tmp);
+                attributeSetTable.Add(tmp.m_type, tmp);
+                objectTypeTable.Add(tmp.m_typeGuid, tmp);
                 #endregion
 
                 #region Create AttributeSet: Email Information
                 tmp = new AttributeSet() { m_type = AttributeSetType.EmailInformation, m_displayName = "Phone and Mail Options", m_typeGuid = new Guid("e45795b2-9455-11d1-aebd-0000f80367c1") };
-                m_attributeSetTable.Add(tmp.m_type, tmp);
-                m_objectTypeTable.Add(tmp.m_typeGuid, tmp);
+                attributeSetTable.Add(tmp.m_type, tmp);
+                objectTypeTable.Add(tmp.m_typeGuid, tmp);
                 #endregion
 
                 #region Create AttributeSet: Web Information
                 tmp = new AttributeSet() { m_type = AttributeSetType.WebInformation, m_displayName = "Web Information", m_typeGuid = new Guid("e45795b3-9455-11d1-aebd-0000f80367c1") };
-                m_attributeSetTable.Add(tmp.m_type, tmp);
-                m_objectTypeTable.Add(tmp.m_typeGuid, tmp);
+                attributeSetTable.Add(tmp.m_type, tmp);
+                objectTypeTable.Add(tmp.m_typeGuid, tmp);
                 #endregion
 
                 #region Create AttributeSet: Public Information
@@ -193,16 +194,20 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                 // Description is added a second time. Members therefore lists it twice, while
                 // Contains is unaffected.
                 tmp.m_members.Add(AttributeType.Description);
-                m_attributeSetTable.Add(tmp.m_type, tmp);
-                m_objectTypeTable.Add(tmp.m_typeGuid, tmp);
+                attributeSetTable.Add(tmp.m_type, tmp);
+                objectTypeTable.Add(tmp.m_typeGuid, tmp);
                 #endregion
 
                 #region Create AttributeSet: RAS Information
                 tmp = new AttributeSet() { m_type = AttributeSetType.RasInformation, m_displayName = "Remote Access Information", m_typeGuid = new Guid("037088f8-0ae1-11d2-b422-00a0c968f939") };
                 tmp.m_members.Add(AttributeType.TokenGroups);
-                m_attributeSetTable.Add(tmp.m_type, tmp);
-                m_objectTypeTable.Add(tmp.m_typeGuid, tmp);
+                attributeSetTable.Add(tmp.m_type, tmp);
+                objectTypeTable.Add(tmp.m_typeGuid, tmp);
                 #endregion
+
+                Thread.MemoryBarrier();
+                m_objectTypeTable = objectTypeTable;
+                m_attributeSetTable = attributeSetTable;
 
             }
         }
