@@ -166,7 +166,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
         private const string ATTR_MS_RADIUS_SERVICE_TYPE = "msRADIUSServiceType";
         private const string ATTR_MS_RADIUS_CALLBACK_NUMBER = "msRadiusCallbackNumber";
         private const string ATTR_MS_RADIUS_FRAMED_IP_ADDRESS = "msRadiusFramedIPAddress";
-        private const string ATTR_MS_RADIUS_FRAMED_ROUTE = "msRaiusFramedRoute";
+        private const string ATTR_MS_RADIUS_FRAMED_ROUTE = "msRADIUSFramedRoute";
         private const string ATTR_GROUP_TYPE = "groupType";
         private const string ATTR_MEMBER = "member";
         private const string ATTR_MEMBER_OF = "memberOf";
@@ -1355,6 +1355,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
             attrType.m_nativeType = typeof(string);
             attrType.m_isComputed = false;
             g_attributesByName.Add(attrType.AttributeName, attrType);
+            g_attributesBySchemaId.Add(attrType.SchemaGuid, attrType);
 
             attrType = new AttributeType();
             attrType.m_name = ATTR_UNIX_HOME_DIR;
@@ -1388,9 +1389,9 @@ namespace TaldaNo.Connector.Core.DirectoryServices
             attrType = new AttributeType();
             attrType.m_name = ATTR_PWD_LAST_SET;
             attrType.m_guid = new Guid("bf967a0a-0de6-11d0-a285-00aa003049e2");
-            // Registered as a 32-bit int, unlike the other time values nearby, which are Int64.
-            attrType.m_type = typeof(int);
-            attrType.m_nativeType = typeof(int);
+            // A 64-bit large integer, like the other time values nearby.
+            attrType.m_type = typeof(Int64);
+            attrType.m_nativeType = typeof(Int64);
             attrType.m_isComputed = false;
             g_attributesByName.Add(attrType.AttributeName, attrType);
             g_attributesBySchemaId.Add(attrType.SchemaGuid, attrType);
