@@ -425,7 +425,11 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                             searchFilter,
                             AttributeType.SubClassOf,
                             AttributeType.SystemMustContain,
-                            AttributeType.MustContain
+                            AttributeType.MustContain,
+                            AttributeType.SystemMayContain,
+                            AttributeType.MayContain,
+                            AttributeType.SystemAuxiliaryClass,
+                            AttributeType.AuxiliaryClass
                         )
                     )
                     {
