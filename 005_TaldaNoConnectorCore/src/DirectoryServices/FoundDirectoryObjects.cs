@@ -164,8 +164,8 @@ namespace TaldaNo.Connector.Core.DirectoryServices
       {
         List<DirectoryObject> dirObjs = new List<DirectoryObject>();
 
-        foreach (DirectoryObject dirObj in this)
-          dirObjs.Add(dirObj);
+        foreach (SearchResult tempResult in m_results)
+          dirObjs.Add(DirectoryObject.CreateInstance(m_ds, tempResult, m_loadedProperties, m_useOnlyCachedValues));
 
         m_dsObjects = dirObjs;
         m_results.Dispose();
@@ -184,9 +184,12 @@ namespace TaldaNo.Connector.Core.DirectoryServices
     /// <returns>If any object is found, the method returns <see cref="DirectoryObject"/>.</returns>
     public DirectoryObject GetOne()
     {
-      // Unlike FirstOne, this goes through GetEnumerator, so it also reads the materialized list
-      // after serialization.
+      // Live results give the first object as FirstOne does, kept undisposed; after serialization
+      // the materialized list is read.
       DirectoryObject result = null;
+
+      if (m_dsObjects == null)
+        return FirstOne(m_useOnlyCachedValues);
 
       using (IEnumerator<DirectoryObject> myEnumerator = GetEnumerator())
       {
