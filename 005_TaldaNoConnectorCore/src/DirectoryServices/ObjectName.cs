@@ -393,6 +393,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                 DS_DNS_DOMAIN_NAME = 12
             };
 
+            [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
             internal struct DS_NAME_RESULT_ITEM
             {
                 public DS_NAME_ERROR status;
