@@ -95,7 +95,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices {
         }
         
         public override int GetHashCode() {
-            return m_sid.GetHashCode();
+            return StringComparer.InvariantCultureIgnoreCase.GetHashCode(m_sid);
         }
         
         /// <summary>
