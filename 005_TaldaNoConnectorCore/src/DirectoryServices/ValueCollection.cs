@@ -106,7 +106,9 @@ namespace TaldaNo.Connector.Core.DirectoryServices {
                 throw new ArgumentException("Index out of range.", "array");
             }
             foreach (Object value in this) {
-                array[arrayIndex++] = value;
+                if (value != null) {
+                    array[arrayIndex++] = value;
+                }
             }
         }
 
