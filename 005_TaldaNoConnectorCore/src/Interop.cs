@@ -256,12 +256,12 @@ namespace TaldaNo.Connector.Core
             const uint TOKEN_QUERY = 0x0008;
             try
             {
-                // Failure is detected through the thread's last Win32 error, not the return value.
-                // So this call must stay directly before the read of the last error, with no other
-                // interop call in between.
-                Interop.SafeNativeMethods.OpenProcessToken(process.Handle, TOKEN_QUERY, out token);
+                // Failure is detected through the return value, and the thread's last Win32 error
+                // gives its reason. So this call must stay directly before the read of the last
+                // error, with no other interop call in between.
+                bool opened = Interop.SafeNativeMethods.OpenProcessToken(process.Handle, TOKEN_QUERY, out token);
                 int res = Marshal.GetLastWin32Error();
-                if (res != 0)
+                if (!opened)
                 {
                     throw new Win32Exception(res, "OpenProcessToken failed for process with name " + process.ProcessName + ". Process Id is " + process.Id);
                 }
@@ -521,14 +521,14 @@ namespace TaldaNo.Connector.Core
             {
             }
 
-            public SafeProfileTokenHandle(IntPtr handle, SafeTokenHandle userTokenHandle) : base(false)
+            public SafeProfileTokenHandle(IntPtr handle, SafeTokenHandle userTokenHandle) : base(true)
             {
                 this.handle = handle;
                 m_userHandle = userTokenHandle;
             }
 
             public SafeProfileTokenHandle(IntPtr handle, IntPtr userToken)
-                : base(false)
+                : base(true)
             {
                 this.handle = handle;
                 m_dangerousUserHandle = userToken;
@@ -1087,6 +1087,7 @@ namespace TaldaNo.Connector.Core
             /// is what WNetAddConnection2 expects. The field order must match the native
             /// NETRESOURCE.
             /// </summary>
+            [StructLayout(LayoutKind.Sequential)]
             public class NETRESOURCE
             {
                 public ResourceScope scope;
