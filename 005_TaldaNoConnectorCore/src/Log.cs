@@ -134,7 +134,7 @@ namespace TaldaNo.Connector.Core
 				if (i > 0)
 					arrayContents.Append( ", " );
 
-				arrayContents.Append( array.GetValue(i).ToString() );
+				arrayContents.Append( Convert.ToString( array.GetValue(i) ) );
 			}
 
 			if (array.Length > 10)
@@ -180,7 +180,7 @@ namespace TaldaNo.Connector.Core
 				if (i > 0)
 					listContents.Append( ", " );
 
-				listContents.Append( list[i].ToString() );
+				listContents.Append( Convert.ToString( list[i] ) );
 			}
 
 			if (list.Count > 10)
