@@ -176,7 +176,7 @@ namespace TaldaNo.Connector.Core.Net
             }
 
             string digestString = m.Groups[1].Value;
-            string[] usernameSplit = attemptInfo.ProxyData.Username.Split('\\');
+            string[] usernameSplit = (attemptInfo.ProxyData.Username ?? "").Split('\\');
             string username = usernameSplit.Length == 2 ? usernameSplit[1] : attemptInfo.ProxyData.Username;
             string domain = usernameSplit.Length == 2 ? usernameSplit[0] : m.Groups[2].Value;
             Interop.SafeCredentialHandle creds = null;
