@@ -49,8 +49,11 @@ namespace TaldaNo.Connector.Core
 
         public static bool operator ==(WindowsStatus x, WindowsStatus y)
         {
-            // Either side null gives false, even when both are null, so a null status never equals
-            // another null; != then returns true for two nulls.
+            // Two nulls are equal; exactly one side null gives false.
+            if (ReferenceEquals(x, y))
+            {
+                return true;
+            }
             if (ReferenceEquals(x, null) || ReferenceEquals(y, null))
             {
                 return false;
