@@ -43,6 +43,12 @@ namespace TaldaNo.Connector.Core.Interfaces {
             set;
         }
 
+        [NonSerialized]
+        private X509Certificate2 proxyCertificate;
+
+        [NonSerialized]
+        private string proxyCertificateSource;
+
         /// <summary>
         /// Has no setter, so set ProxyCertificateBase64 to change the certificate.
         /// </summary>
@@ -54,14 +60,18 @@ namespace TaldaNo.Connector.Core.Interfaces {
                     return null;
                 }
 
-                // Builds a new certificate on every read and stores its private key in the machine
-                // store with PersistKeySet, so each call can leave a key behind; invalid Base64
+                // Builds the certificate once per Base64 value and reuses it while it is not disposed;
+                // its private key is stored in the machine store with PersistKeySet; invalid Base64
                 // throws FormatException.
-                return new X509Certificate2(
-                  rawData: Convert.FromBase64String(ProxyCertificateBase64),
-                  password: string.Empty,
-                  keyStorageFlags: X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet
-                );
+                if(proxyCertificate == null || proxyCertificate.Handle == IntPtr.Zero || proxyCertificateSource != ProxyCertificateBase64) {
+                    proxyCertificate = new X509Certificate2(
+                      rawData: Convert.FromBase64String(ProxyCertificateBase64),
+                      password: string.Empty,
+                      keyStorageFlags: X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet
+                    );
+                    proxyCertificateSource = ProxyCertificateBase64;
+                }
+                return proxyCertificate;
             }
         }
 
