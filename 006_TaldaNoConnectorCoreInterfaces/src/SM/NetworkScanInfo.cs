@@ -63,12 +63,12 @@ namespace TaldaNo.Connector.Core.Interfaces.SM
                 PortInfoItems.Add(new PortInfo() { Name = "HTTP", Port = 80, PortType = "Tcp", IsOpen = false });
                 PortInfoItems.Add(new PortInfo() { Name = "POP3", Port = 110, PortType = "Tcp", IsOpen = false });
                 PortInfoItems.Add(new PortInfo() { Name = "RPC", Port = 135, PortType = "Tcp", IsOpen = false });
-                // SNMP is seeded here as Tcp at 161.
-                PortInfoItems.Add(new PortInfo() { Name = "SNMP", Port = 161, PortType = "Tcp", IsOpen = false });
+                // SNMP is seeded here as Udp at 161.
+                PortInfoItems.Add(new PortInfo() { Name = "SNMP", Port = 161, PortType = "Udp", IsOpen = false });
                 PortInfoItems.Add(new PortInfo() { Name = "HTTPS", Port = 443, PortType = "Tcp", IsOpen = false });
                 PortInfoItems.Add(new PortInfo() { Name = "RTSP", Port = 554, PortType = "Tcp", IsOpen = false });
                 PortInfoItems.Add(new PortInfo() { Name = "RDP", Port = 3389, PortType = "Tcp", IsOpen = false });
-                // SIP is the only entry seeded as Udp.
+                // SIP is also seeded as Udp.
                 PortInfoItems.Add(new PortInfo() { Name = "SIP", Port = 5060, PortType = "Udp", IsOpen = false });
                 PortInfoItems.Add(new PortInfo() { Name = "VNC", Port = 5800, PortType = "Tcp", IsOpen = false });
                 PortInfoItems.Add(new PortInfo() { Name = "JETDIRECT", Port = 9100, PortType = "Tcp", IsOpen = false });
