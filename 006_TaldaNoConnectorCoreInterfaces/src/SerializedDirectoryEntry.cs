@@ -465,8 +465,7 @@ namespace TaldaNo.Connector.Core.Interfaces
             this.Guid = entry.Guid;
             this.Path = entry.Path;
             this.NetBiosDomainName = entry.NetBiosDomainName;
-            // A copy gets a fresh, empty SchemaClasses, and it is not filled from objectClass
-            // here.
+            // A copy gets a fresh SchemaClasses, filled from the copied objectClass values below.
             this.SchemaClasses = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             attributes = attributes ?? entry.Properties.Keys;
 
@@ -479,6 +478,8 @@ namespace TaldaNo.Connector.Core.Interfaces
                     Properties[attribute] = entry.Properties[attribute];
                 }
             }
+
+            this.UpdateSchemaClasses();
         }
 
         /// <summary>
@@ -548,12 +549,14 @@ namespace TaldaNo.Connector.Core.Interfaces
         /// <summary>
         /// Defines IADsLargeInteger interface.  Strongly-typed interop for accessing integer8 AD attributes.
         /// </summary>
+        [ComImport]
         [Guid("9068270b-0939-11d1-8be1-00c04fd8d503")]
+        [InterfaceType(ComInterfaceType.InterfaceIsDual)]
         interface IAdsLargeInteger
         {
-            long HighPart { get; set; }
+            int HighPart { get; set; }
 
-            long LowPart { get; set; }
+            int LowPart { get; set; }
         }
     }
 }
