@@ -122,15 +122,30 @@ namespace TaldaNo.Connector.Rpc
 		private string GetJsonResponse(HttpWebResponse response)
 		{
 			byte[] postResponse = GetPostResponse(response);
-			// A response with no or unknown length yields a null byte array here.
+			// A null response yields a null byte array here.
+			if (postResponse == null)
+			{
+				return null;
+			}
 			return Encoding.UTF8.GetString(postResponse);
 		}
 
 		private byte[] GetPostResponse(HttpWebResponse response)
 		{
 			byte[] result = null;
-			// Only bodies with a declared Content-Length are read; chunked responses give -1 and
-			// are skipped.
+			// Bodies with a declared Content-Length are read to that length; chunked or empty
+			// responses are read to the end of the stream.
+			if (response != null && response.ContentLength <= 0)
+			{
+				using (Stream responseStream = response.GetResponseStream())
+				{
+					using (MemoryStream memoryStream = new MemoryStream())
+					{
+						responseStream.CopyTo(memoryStream);
+						result = memoryStream.ToArray();
+					}
+				}
+			}
 			if (response != null && response.ContentLength > 0)
 			{
 				using (Stream responseStream = response.GetResponseStream())
@@ -140,8 +155,14 @@ namespace TaldaNo.Connector.Rpc
 						result = new byte[response.ContentLength];
 						// Read may return fewer bytes than asked, so the loop keeps reading until
 						// the declared length is filled.
-						for (int num = 0; num < response.ContentLength; num += binaryReader.Read(result, num, (int)(response.ContentLength - num)))
+						for (int num = 0; num < response.ContentLength; )
 						{
+							int read = binaryReader.Read(result, num, (int)(response.ContentLength - num));
+							if (read <= 0)
+							{
+								throw new EndOfStreamException();
+							}
+							num += read;
 						}
 					}
 				}
