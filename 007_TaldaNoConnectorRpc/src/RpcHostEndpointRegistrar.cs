@@ -280,7 +280,7 @@ namespace TaldaNo.Connector.Rpc
                             }
                         }
                     }
-                    else
+                    else if (DoesMethodMatch(method, rpcInfo.MethodShortName, args))
                     {
                         IRpcController newObj = (Activator.CreateInstance(t) as IRpcController);
                         return new Tuple<IRpcController, MethodInfo>(newObj, method);
