@@ -1237,7 +1237,8 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 		[SecurityPermission(SecurityAction.Demand ,UnmanagedCode=true)] 
 		public override int GetHashCode()
 		{
-			return this.InternalDirectoryEntry.GetHashCode();
+			// Hashes the path, as Equals compares it.
+			return m_path == null ? 0 : m_path.GetHashCode();
 		}
 
 		/// <summary>
