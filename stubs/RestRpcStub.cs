@@ -23,6 +23,8 @@ namespace Security.Stubs
 
         public string RestUrl { get; }
         public string HttpRpcUrl { get; }
+        /// <summary>Answer REST posts with a chunked body instead of a Content-Length.</summary>
+        public bool Chunked { get; set; }
 
         public RestRpcStub(int restPort, int httpPort)
         {
@@ -64,7 +66,8 @@ namespace Security.Stubs
                 channel.Close();
                 byte[] bytes = Encoding.UTF8.GetBytes(json);
                 ctx.Response.ContentType = "application/json";
-                ctx.Response.ContentLength64 = bytes.Length;
+                if (Chunked) ctx.Response.SendChunked = true;
+                else ctx.Response.ContentLength64 = bytes.Length;
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
             }
             catch (Exception)

@@ -179,6 +179,7 @@ namespace Security.Tests
                 (TracingEventType.Warning, "CoreLogTests:core-log warning"),
                 (TracingEventType.Error, "Caller:core-log filtered error"),
             }, seen);
+            Assert.Equal("(Length=2, Items=(a, ))", Log.ArrayToString(new object[] { "a", null }));
         }
 
         [Fact]

@@ -91,6 +91,7 @@ namespace Security.Tests
             Assert.True(all.Equals(a, Entity(("Name", "x"), ("Id", 1L))));
             Assert.False(all.Equals(a, Entity(("Id", 1), ("Name", "y"))));
             Assert.False(all.Equals(a, Entity(("Id", 1), ("Name", "x"), ("More", 2))));
+            Assert.Single(new[] { a, Entity(("Name", "x"), ("Id", "1")) }.Distinct(all));
 
             var byId = new DataEntityEquater("Id");
             var b = Entity(("Id", 1), ("Name", "y"));
@@ -119,6 +120,8 @@ namespace Security.Tests
             Assert.Single(copy.Properties);
             Assert.Equal("u", copy["cn"]);
             Assert.Equal(2, new SerializedDirectoryEntry(source).Properties.Count);
+            source.Properties["objectClass"] = new List<string> { "top", "user" };
+            Assert.Contains("user", new SerializedDirectoryEntry(source).SchemaClasses);
         }
 
         [Fact]

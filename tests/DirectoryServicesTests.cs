@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.DirectoryServices;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -111,6 +112,7 @@ namespace Security.Tests
             Assert.Same(AttributeType.DnsHostName, AttributeType.Get("DNSHOSTNAME"));
             Assert.Same(AttributeType.DnsHostName, AttributeType.Get(new Guid("72e39547-7b18-11d1-adef-00c04fd8d5cd")));
             Assert.Same(AttributeType.Unknown, AttributeType.Get(Guid.Empty));
+            Assert.Same(AttributeType.Gecos, AttributeType.Get(AttributeType.Gecos.SchemaGuid));
             Assert.Null(AttributeType.Get("noSuchAttribute"));
             Assert.Same(ClassType.User, ClassType.Get("User"));
             Assert.Same(ClassType.User, ClassType.Get(ClassType.User.SchemaGuid));
@@ -141,6 +143,7 @@ namespace Security.Tests
                 AccessRight.ReadProperty(AttributeType.Mail, AccessScope.Children));
             Assert.Equal(new[] { ActiveDirectoryRights.ReadProperty | ActiveDirectoryRights.WriteProperty, ActiveDirectoryRights.ReadProperty }, merged.Rights);
             Assert.Equal(new[] { AccessScope.ThisObjectOnly, AccessScope.Children }, merged.Scopes);
+            Assert.Single(new HashSet<AccessRight> { AccessRight.ReadProperty(AttributeType.Mail), AccessRight.ReadProperty(AttributeType.Mail) });
             Assert.Equal(AccessRight.And(AccessRight.WriteProperty(AttributeType.Mail), AccessRight.ReadProperty(AttributeType.Mail)),
                 AccessRight.DoCustomActionOnProperty(ActiveDirectoryRights.ReadProperty | ActiveDirectoryRights.WriteProperty,
                     AttributeType.Mail, ClassType.Unknown, AccessScope.ThisObjectOnly));

@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
+using System.Text;
 using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Security.Stubs;
 using TaldaNo.Connector.Core.Data;
 using TaldaNo.Connector.Rpc;
@@ -70,10 +74,14 @@ namespace Security.Tests
         {
             if (transport == "tcp") WcfClient.InsecureTcpRpc(m_f.TcpUri, action);
             else if (transport == "http") WcfClient.HttpRpc(m_f.Stub.HttpRpcUrl, action);
-            else RestClientEndpoint.ExecuteRestRpc(m_f.Stub.RestUrl, (string)null, action);
+            else
+            {
+                m_f.Stub.Chunked = transport == "rest-chunked";
+                RestClientEndpoint.ExecuteRestRpc(m_f.Stub.RestUrl, (string)null, action);
+            }
         }
 
-        [Theory, InlineData("tcp"), InlineData("http"), InlineData("rest")]
+        [Theory, InlineData("tcp"), InlineData("http"), InlineData("rest"), InlineData("rest-chunked")]
         public void ValuesCrossEachTransport(string transport)
         {
             var g = Guid.NewGuid();
@@ -102,6 +110,18 @@ namespace Security.Tests
                 Assert.Equal("boom", Assert.ThrowsAny<Exception>(() => api.Fail("boom")).Message);
                 Assert.Equal("No client credentials supplied", Assert.ThrowsAny<Exception>(() => api.Secret()).Message);
             });
+        }
+
+        [Fact]
+        public void ControllerNamedByItsOwnTypeRunsTheNamedMethod()
+        {
+            string callInfo = JsonConvert.SerializeObject(new RpcInfo { TypeFullName = typeof(RpcProbeController).AssemblyQualifiedName, RpcClientVersion = 2 });
+            string args = JsonConvert.SerializeObject(new[] { new JsonArgument { Type = typeof(string).FullName, Json = "\"hi\"" } });
+            using (var web = new WebClient())
+            {
+                byte[] reply = web.UploadValues(m_f.Stub.RestUrl, new NameValueCollection { { "method", "Echo" }, { "callInfo", callInfo }, { "args", args } });
+                Assert.Equal("hi", (string)JObject.Parse(Encoding.UTF8.GetString(reply))["Result"]);
+            }
         }
 
         [Fact]
