@@ -230,6 +230,7 @@ namespace Security.Tests
 
             manager.StopJob("tick");
             Assert.False(m_scheduler.CheckExists(new JobKey("tick", "callbacks_group")).GetAwaiter().GetResult());
+            Thread.Sleep(100);  // a run the scheduler had already begun may still finish
             int afterStop = recurring;
             Thread.Sleep(200);
             Assert.Equal(afterStop, recurring);
