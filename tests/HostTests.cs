@@ -51,7 +51,7 @@ namespace Security.Tests
         private static readonly string s_outputDir = Path.GetDirectoryName(new Uri(typeof(HostTests).Assembly.CodeBase).LocalPath);
         private static readonly string s_config = s_outputDir.Contains("Release") ? "Release" : "Debug";
         private static readonly string s_exampleDir = Path.GetFullPath(Path.Combine(s_outputDir, "..", "..", "..", "..", "examples", "bin", s_config, "net48"));
-        private static readonly string s_exeDir = Path.GetFullPath(Path.Combine(s_outputDir, "..", "..", "..", "..", "003_ObsaVel", "bin", s_config, "net48"));
+        private static readonly string s_exeDir = Path.GetFullPath(Path.Combine(s_outputDir, "..", "..", "..", "..", "ObsaVel", "bin", s_config, "net48"));
 
         static HostTests()
         {
