@@ -68,7 +68,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                 if (commonRights == 0)
                     continue;
 
-                var shouldContinueWithNextAce = false;
+                var stopCheckingAces = false;
                 // There were common bits, so go check them
                 for (var i = 0; i < 32; i++)
                 {
@@ -96,7 +96,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 
                         if (requestedRights == 0)
                         {
-                            shouldContinueWithNextAce = true;
+                            stopCheckingAces = true;
                             accessAllowed = true;
                             // available right is claimed
                             break;
@@ -106,11 +106,11 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                     // ACCESS_DENIED_ACE_TYPE
                     accessAllowed = false;
                     // found a matching DENY match
-                    shouldContinueWithNextAce = true;
+                    stopCheckingAces = true;
                     break;
                 }
 
-                if (shouldContinueWithNextAce)
+                if (stopCheckingAces)
                     break;
             }
 
@@ -119,8 +119,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
             if (requestedRights == 0 && !scopeWithBit.Any(scp => (uint) scp != 0))
                 return accessAllowed;
 
-            accessAllowed = false;
-            return accessAllowed;
+            return false;
         }
 
         /// <summary>
@@ -197,13 +196,13 @@ namespace TaldaNo.Connector.Core.DirectoryServices
             var result = new List<Ace>();
 
             // Trustees are compared by string form against the token group SIDs.
-            var strArray = Array.ConvertAll(sids, sid => sid.ToString());
+            var sidStrings = Array.ConvertAll(sids, sid => sid.ToString());
 
             foreach (var ace in aces)
-                if (Array.Exists(strArray, ace.Trustee.ToString().Equals))
+                if (Array.Exists(sidStrings, ace.Trustee.ToString().Equals))
                     result.Add(ace);
                 else if (selfSid != null && ace.Trustee.IsWellKnown(WellKnownSidType.SelfSid) &&
-                         Array.Exists(strArray, selfSid.ToString().Equals))
+                         Array.Exists(sidStrings, selfSid.ToString().Equals))
                     result.Add(ace);
             aces = result.ToArray();
             result.Clear();
@@ -211,8 +210,8 @@ namespace TaldaNo.Connector.Core.DirectoryServices
             // An ACE is kept if its scope overlaps any requested scope; duplicates are dropped.
             var accumulateScope = AccessScope.None;
 
-            foreach (var t in scopes)
-                accumulateScope |= t;
+            foreach (var scope in scopes)
+                accumulateScope |= scope;
 
             foreach (var ace in aces.Where(ace => (ace.Scope & accumulateScope) != 0 && !result.Contains(ace)))
                 result.Add(ace);

@@ -24,7 +24,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
             {
                 // See http://msdn2.microsoft.com/en-us/library/ms678928.aspx ADS_RIGHTS_ENUM
                 // and http://msdn2.microsoft.com/en-us/library/ms680017.aspx&pp=0 KEY_ACCESS ENUM
-                Access access1 = Access.None;
+                Access access = Access.None;
 
                 // GenericAll is translated to FullControl
                 if ((this.m_ace.ActiveDirectoryRights & ActiveDirectoryRights.GenericAll) != ActiveDirectoryRights.GenericAll)
@@ -33,86 +33,86 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                     // Active Directory generic flag:
                     if ((this.m_ace.ActiveDirectoryRights & ActiveDirectoryRights.GenericRead) == ActiveDirectoryRights.GenericRead)
                     {
-                        access1 |= Access.ReadProperty;
+                        access |= Access.ReadProperty;
                     }
                     // Active Directory directory service read flag:
                     if ((this.m_ace.ActiveDirectoryRights & ActiveDirectoryRights.ReadProperty) == ActiveDirectoryRights.ReadProperty)
                     {
-                        access1 |= Access.ReadProperty;
+                        access |= Access.ReadProperty;
                     }
 
                     // Write perms as 
                     // Active Directory generic write flag:
                     if ((this.m_ace.ActiveDirectoryRights & ActiveDirectoryRights.GenericWrite) == ActiveDirectoryRights.GenericWrite)
                     {
-                        access1 |= Access.WriteProperty;
+                        access |= Access.WriteProperty;
                     }
                     // Active Directory directory service write flag:
                     if ((this.m_ace.ActiveDirectoryRights & ActiveDirectoryRights.WriteProperty) == ActiveDirectoryRights.WriteProperty)
                     {
-                        access1 |= Access.WriteProperty;
+                        access |= Access.WriteProperty;
                     }
                     // Active Directory directory service validated write flag:
                     if ((this.m_ace.ActiveDirectoryRights & ActiveDirectoryRights.Self) == ActiveDirectoryRights.Self)
                     {
-                        access1 |= Access.ValidatedWrite;
+                        access |= Access.ValidatedWrite;
                     }
                     // PrincipalObject perms as 
                     // Active Directory directory service create child flag:
                     if ((this.m_ace.ActiveDirectoryRights & ActiveDirectoryRights.CreateChild) == ActiveDirectoryRights.CreateChild)
                     {
-                        access1 |= Access.CreateChild;
+                        access |= Access.CreateChild;
                     }
                     // Active Directory directory service delete flag:
                     if ((this.m_ace.ActiveDirectoryRights & ActiveDirectoryRights.Delete) == ActiveDirectoryRights.Delete)
                     {
-                        access1 |= Access.Delete;
+                        access |= Access.Delete;
                     }
                     // directory service delete child flag:
                     if ((this.m_ace.ActiveDirectoryRights & ActiveDirectoryRights.DeleteChild) == ActiveDirectoryRights.DeleteChild)
                     {
-                        access1 |= Access.DeleteChild;
+                        access |= Access.DeleteChild;
                     }
                     // Active Directory directory service delete tree check flag:
                     if ((this.m_ace.ActiveDirectoryRights & ActiveDirectoryRights.DeleteTree) == ActiveDirectoryRights.DeleteTree)
                     {
-                        access1 |= Access.DeleteTree;
+                        access |= Access.DeleteTree;
                     }
                     // Active Directory directory service control access flag:
                     if ((this.m_ace.ActiveDirectoryRights & ActiveDirectoryRights.ExtendedRight) == ActiveDirectoryRights.ExtendedRight)
                     {
                         // handle specific guids
                         if (this.m_ace.ObjectType.Equals(ExtendedRight.ChangePassword.Guid))
-                            access1 |= Access.ChangePassword;
+                            access |= Access.ChangePassword;
                         else if (this.m_ace.ObjectType.Equals(ExtendedRight.ReceiveAs.Guid))
-                            access1 |= Access.ReceiveAs;
+                            access |= Access.ReceiveAs;
                         else if (this.m_ace.ObjectType.Equals(ExtendedRight.ResetPassword.Guid))
-                            access1 |= Access.ResetPassword;
+                            access |= Access.ResetPassword;
                         else if (this.m_ace.ObjectType.Equals(ExtendedRight.SendAs.Guid))
-                            access1 |= Access.SendAs;
+                            access |= Access.SendAs;
                         else if (!this.m_ace.ObjectType.Equals(Guid.Empty))
                         {
                             // unknown extended rights grant nothing
                         }
                         else
-                            access1 |= (Access.ResetPassword |
-                                       Access.ChangePassword |
-                                       Access.SendAs |
-                                       Access.ReceiveAs);
+                            access |= (Access.ResetPassword |
+                                      Access.ChangePassword |
+                                      Access.SendAs |
+                                      Access.ReceiveAs);
                     }
                     // Active Directory directory service write discretionary access control list (dacl) flag:
                     if ((this.m_ace.ActiveDirectoryRights & ActiveDirectoryRights.WriteDacl) == ActiveDirectoryRights.WriteDacl)
                     {
-                        access1 |= Access.ModifyPermission;
+                        access |= Access.ModifyPermission;
                     }
                 }
                 else
                 {
                     // Everything should be covered if the GenericAll bit is set
-                    access1 |= Access.FullControl;
+                    access |= Access.FullControl;
                 }
 
-                return access1;
+                return access;
             }
         }
 

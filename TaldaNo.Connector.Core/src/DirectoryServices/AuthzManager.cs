@@ -254,7 +254,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 
             if (groupEntry.Properties.ContainsKey(AttributeType.GroupType))
             {
-                if (((long)groupEntry.Properties[AttributeType.GroupType] & -2147483648L) != 0)
+                if (((long)groupEntry.Properties[AttributeType.GroupType] & (long)GroupType.ADS_GROUP_TYPE_SECURITY_ENABLED) != 0)
                 {
                     isSecurityGroup = true;
                 }

@@ -54,7 +54,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                     string canonicalName = m_name.CanonicalNameString;
                     // A '/' preceded by a backslash is part of a name, not a path separator, so it
                     // is not treated as a split point.
-                    char NAME_SEPARATOR_CHAR = '\\';
+                    char ESCAPE_CHAR = '\\';
                     char DOMAIN_DELIMITER = '/';
 
                     string parentName = String.Empty;
@@ -67,7 +67,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                         // The i > 0 guard keeps canonicalName[i - 1] in range. A '/' at index 0 is
                         // never used as a split.
                         if (DOMAIN_DELIMITER == canonicalName[i]
-                            && i > 0 && canonicalName[i - 1] != NAME_SEPARATOR_CHAR)
+                            && i > 0 && canonicalName[i - 1] != ESCAPE_CHAR)
                         {
                             parentName = canonicalName.Substring(0, i);
                             break;

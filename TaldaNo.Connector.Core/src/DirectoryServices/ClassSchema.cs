@@ -124,7 +124,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                     this.CheckDisposed();
 
                     List<ClassType> results = new List<ClassType>();
-                    List<string> objList = new List<string>();
+                    List<string> names = new List<string>();
 
                     // The null objectClass means the starting class is never treated as its own
                     // superclass. Values from the whole subClassOf chain are gathered without
@@ -132,12 +132,12 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                     CollectAttribute(
                         m_schemaObject,
                         null,
-                        objList,
+                        names,
                         AttributeType.SystemAuxiliaryClass,
                         AttributeType.AuxiliaryClass
                     );
 
-                    foreach (string auxClassName in objList)
+                    foreach (string auxClassName in names)
                     {
                         // Auxiliary class names that the directory cannot resolve are silently
                         // left out.
@@ -195,17 +195,17 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                     this.CheckDisposed();
 
                     List<AttributeType> results = new List<AttributeType>();
-                    List<string> objList = new List<string>();
+                    List<string> names = new List<string>();
 
                     CollectAttribute(
                         m_schemaObject,
                         null,
-                        objList,
+                        names,
                         AttributeType.SystemMustContain,
                         AttributeType.MustContain
                     );
 
-                    foreach (string mustContainName in objList)
+                    foreach (string mustContainName in names)
                     {
                         AttributeType at = m_schemaObject.DirectoryService.GetAttributeType(mustContainName);
                         if (at != null)
@@ -254,17 +254,17 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                     this.CheckDisposed();
 
                     List<AttributeType> results = new List<AttributeType>();
-                    List<string> objList = new List<string>();
+                    List<string> names = new List<string>();
 
                     CollectAttribute(
                         m_schemaObject,
                         null,
-                        objList,
+                        names,
                         AttributeType.SystemMayContain,
                         AttributeType.MayContain
                     );
 
-                    foreach (string mayContainName in objList)
+                    foreach (string mayContainName in names)
                     {
                         AttributeType at = m_schemaObject.DirectoryService.GetAttributeType(mayContainName);
                         if (at != null)
@@ -357,11 +357,11 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                 // The value may be a single string or an array of ClassType, AttributeType or
                 // string items. Each item is reduced to its name, and nulls and repeats are
                 // skipped, so list order is first-seen order.
-                Array strArr = val as Array;
+                Array values = val as Array;
                 string str = val as string;
-                if (strArr != null)
+                if (values != null)
                 {
-                    foreach (object o in strArr)
+                    foreach (object o in values)
                     {
                         ClassType ct = o as ClassType;
                         AttributeType at = o as AttributeType;

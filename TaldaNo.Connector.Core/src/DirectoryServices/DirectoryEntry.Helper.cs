@@ -342,8 +342,8 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                 if (!de.Properties.Contains(attr.AttributeName))
                     de.RefreshCache(new string[] { attr.AttributeName });
 
-                byte[] guidArray = (byte[])de.Properties[attr.AttributeName].Value;
-                sid = (guidArray != null) ? new SecurityIdentifier(guidArray, 0) : null;
+                byte[] sidArray = (byte[])de.Properties[attr.AttributeName].Value;
+                sid = (sidArray != null) ? new SecurityIdentifier(sidArray, 0) : null;
             }
             catch (COMException comEx)
             {
@@ -358,8 +358,8 @@ namespace TaldaNo.Connector.Core.DirectoryServices
             {
                 if (result.Properties[attr.AttributeName].Count > 0)
                 {
-                    byte[] guidArray = (byte[])result.Properties[attr.AttributeName][0];
-                    sid = (guidArray != null) ? new SecurityIdentifier(guidArray, 0) : null;
+                    byte[] sidArray = (byte[])result.Properties[attr.AttributeName][0];
+                    sid = (sidArray != null) ? new SecurityIdentifier(sidArray, 0) : null;
                 }
             }
             catch (COMException comEx)

@@ -367,8 +367,8 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 					// next call.
 					foreach (NamingContext namingContext in this.DirectoryService.NamingContexts)
 					{
-						string obj_domain = DistinguishedName.Get(namingContext.NCName).Domain;
-						if ( this.DN.Domain.Equals(obj_domain, StringComparison.OrdinalIgnoreCase) )
+						string ncDomain = DistinguishedName.Get(namingContext.NCName).Domain;
+						if ( this.DN.Domain.Equals(ncDomain, StringComparison.OrdinalIgnoreCase) )
 						{
 							m_namingContext = namingContext;
 							break;
@@ -2206,8 +2206,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 				{
 					if (m_useOnlyCachedValues)
 					{
-						object[] args1 = new object[] { key };
-						throw new Exception(SafeFormat.Format("Key {0} was not specified in search", args1));
+						throw new Exception(SafeFormat.Format("Key {0} was not specified in search", new object[] { key }));
 					}
 
 					object val = m_obj.RetrieveAttribute(key);
@@ -2523,7 +2522,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 				/// <returns></returns>
 				public override IEnumerator<object> GetEnumerator()
 				{
-					return (IEnumerator<object>) this.m_values.GetEnumerator();
+					return this.m_values.GetEnumerator();
 				}
 
 				/// <summary>
@@ -2849,9 +2848,9 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 					if (collection == null)
 						throw new InvalidCastException();
 
-					foreach(object obj1 in collection)
+					foreach(object entry in collection)
 					{
-						System.Collections.IEnumerable innerCollection = obj1 as System.Collections.IEnumerable;
+						System.Collections.IEnumerable innerCollection = entry as System.Collections.IEnumerable;
 						if (innerCollection == null)
 							throw new InvalidCastException();
 
@@ -3046,8 +3045,8 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 						// LowPart is cast to uint before combining so its sign bit is not spread
 						// over HighPart. Example: HighPart 1 and LowPart -1 give 0x1FFFFFFFF =
 						// 8589934591.
-						IADsLargeInteger convertible = val as IADsLargeInteger;
-						IConvertible resultConverter = val as IConvertible;
+						IADsLargeInteger largeInteger = val as IADsLargeInteger;
+						IConvertible convertible = val as IConvertible;
 
 						if (val is string)
 						{
@@ -3058,10 +3057,10 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 							if (!Int64.TryParse((string) val, NumberStyles.Any, provider, out result))
 								throw new InvalidCastException();
 						}
+						else if (largeInteger != null)
+							result = (((long) largeInteger.HighPart) << 32 | (uint) largeInteger.LowPart);
 						else if (convertible != null)
-							result = (((long) convertible.HighPart) << 32 | (uint) convertible.LowPart);
-						else if (resultConverter != null)
-							result = resultConverter.ToInt64( provider );
+							result = convertible.ToInt64( provider );
 						else if (val != null)
 							throw new InvalidCastException();
 					}
@@ -3084,7 +3083,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 				/// <returns></returns>
 				protected override SecurityIdentifier ToSecurityIdentifier(IFormatProvider provider)
 				{
-					byte[] bytes = (byte[]) this.ToByteArray(provider);
+					byte[] bytes = this.ToByteArray(provider);
 					// No bytes give null rather than a SID.
 					SecurityIdentifier result = bytes.Length == 0 ? null : new SecurityIdentifier(bytes, 0);
 					return result;
@@ -3113,7 +3112,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 				/// <returns></returns>
 				protected override Sid ToSid(IFormatProvider provider)
 				{
-					byte[] bytes = (byte[]) this.ToByteArray(provider);
+					byte[] bytes = this.ToByteArray(provider);
 					// No bytes give null. Bytes that Sid.Get can't read throw
 					// InvalidCastException.
 					Sid result = (bytes.Length == 0 ? null : Sid.Get(bytes));

@@ -126,8 +126,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
             // Example: domain "DC=domain,DC=com" plus partial "CN=name,OU=unit" gives
             // "CN=name,OU=unit,DC=domain,DC=com". The result is parsed again through Get, and a
             // null operand throws when ToString is called on it.
-            var fullDn = Get(string.Format(CultureInfo.InvariantCulture, PATH_FORMAT, partialDn.ToString(), domainDn.ToString()));
-			return fullDn;
+            return Get(string.Format(CultureInfo.InvariantCulture, PATH_FORMAT, partialDn.ToString(), domainDn.ToString()));
 		}
 
 		/// <summary>Overriden from standard Object class.</summary>

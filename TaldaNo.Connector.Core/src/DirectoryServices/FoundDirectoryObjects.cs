@@ -148,7 +148,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
     {
       IEnumerator<DirectoryObject> en;
       if (m_dsObjects != null)
-        en = (IEnumerator<DirectoryObject>)m_dsObjects.GetEnumerator();
+        en = m_dsObjects.GetEnumerator();
       else
         en = new Enumerator(this, m_useOnlyCachedValues);
 

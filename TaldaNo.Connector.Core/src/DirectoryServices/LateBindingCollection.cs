@@ -174,20 +174,20 @@ namespace TaldaNo.Connector.Core.DirectoryServices
     /// </summary>
     private bool GetReturnValueCached(TKey key, out TValue value)
     {
-      bool returnedValue;
+      bool hasValue;
 
       object keyID = GetKeyCachedID(key);
       if (m_cachedValues.ContainsKey(keyID))
       {
         value = m_cachedValues[keyID];
-        returnedValue = true;
+        hasValue = true;
       }
       else
       {
         if (!m_cachedNoValueKeys.Contains(keyID))
         {
-          returnedValue = GetReturnValue(key, out value);
-          if (!returnedValue)
+          hasValue = GetReturnValue(key, out value);
+          if (!hasValue)
           {
             m_cachedNoValueKeys.Add(keyID);
           }
@@ -199,10 +199,10 @@ namespace TaldaNo.Connector.Core.DirectoryServices
         else
         {
           value = default(TValue);
-          returnedValue = false;
+          hasValue = false;
         }
       }
-      return returnedValue;
+      return hasValue;
     }
 
     public bool Remove(TValue item)

@@ -182,12 +182,12 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 
             public static _DN Get(string dn)
             {
-                _DN _dn = new _DN();
+                _DN result = new _DN();
 
-                _dn.m_dn = dn;
-                _dn.Parse();
+                result.m_dn = dn;
+                result.Parse();
 
-                return _dn;
+                return result;
             }
 
             public string CanonicalName
@@ -258,7 +258,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                     }
                 }
 
-                List<string> dns = new List<string>();
+                List<string> pathParts = new List<string>();
                 List<string> domains = new List<string>();
                 foreach (string p in parts)
                 {
@@ -278,7 +278,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                     // the dotted domain.
                     if (String.Compare(DC, key, true) != 0)
                     {                        
-                        dns.Insert(0, value);                        
+                        pathParts.Insert(0, value);                        
                     }
                     else
                     {
@@ -286,11 +286,11 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                     }
                 }
 
-                string dn = String.Join("/", dns.ToArray());
+                string path = String.Join("/", pathParts.ToArray());
                 m_domain = String.Join(".", domains.ToArray());
 
                 // With no DC parts the domain is empty and the name starts with "/".
-                m_name = String.Format("{0}/{1}", m_domain, dn);
+                m_name = String.Format("{0}/{1}", m_domain, path);
                 
             }
         }
@@ -413,7 +413,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
             out string domain)
         {
             IntPtr hDS = IntPtr.Zero;
-            IntPtr phDS = IntPtr.Zero;
+            IntPtr pAuthIdentity = IntPtr.Zero;
             IntPtr pResult = IntPtr.Zero;
             try
             {
@@ -425,7 +425,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                 {
                     string userName = null;
                     string domainName = null;
-                    // With no user name, phDS stays zero and the bind runs under the caller's own
+                    // With no user name, pAuthIdentity stays zero and the bind runs under the caller's own
                     // credentials.
                     if (!String.IsNullOrEmpty(ds.UserName))
                     {
@@ -447,7 +447,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                             domainName = null;
                         }
 
-                        dwResult = NativeMethods.DsMakePasswordCredentials(userName, domainName, ds.Password, out phDS);
+                        dwResult = NativeMethods.DsMakePasswordCredentials(userName, domainName, ds.Password, out pAuthIdentity);
 
                         Log.Trace("DsMakePasswordCredentials '{0}': {1}", ds.UserName, dwResult);
 
@@ -456,7 +456,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                         ThrowTranslationExceptionFromHR(dwResult, source, targetFormat);
                     }
 
-                    dwResult = NativeMethods.DsBindWithCred(ds.ServerHostName, null, phDS, out hDS);
+                    dwResult = NativeMethods.DsBindWithCred(ds.ServerHostName, null, pAuthIdentity, out hDS);
 
                     Log.Trace("DsBindWithCred '{0}': {1}", ds.ServerHostName, dwResult);
 
@@ -502,9 +502,9 @@ namespace TaldaNo.Connector.Core.DirectoryServices
                     }
                 }
 
-                if (phDS != IntPtr.Zero)
+                if (pAuthIdentity != IntPtr.Zero)
                 {
-                    NativeMethods.DsFreePasswordCredentials(phDS);
+                    NativeMethods.DsFreePasswordCredentials(pAuthIdentity);
                 }
 
                 if (pResult != IntPtr.Zero)
@@ -547,9 +547,9 @@ namespace TaldaNo.Connector.Core.DirectoryServices
             // than sent to the native translator.
             if (Regex.Match(dn, PATTERN_PREFIX_WITH_SID, RegexOptions.IgnoreCase).Success)
             {
-                _DN _dn = _DN.Get(dn);
-                canonicalName = _dn.CanonicalName;
-                domain = _dn.Domain;
+                _DN parsed = _DN.Get(dn);
+                canonicalName = parsed.CanonicalName;
+                domain = parsed.Domain;
             }
             else
             {

@@ -27,38 +27,38 @@ namespace TaldaNo.Connector.Core.DirectoryServices {
 		/// object type.
 		/// </summary>
 		public bool AccessCheck(Access access, ClassType childClass, ClassType applyToClass, AccessScope scope, SecurityIdentifier sid) {
-			var rai = childClass == null ? Guid.Empty : childClass.SchemaGuid;
-			var atc = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
-			return InternalAccessCheck(access, rai, atc, scope, sid);
+			var objectType = childClass == null ? Guid.Empty : childClass.SchemaGuid;
+			var inheritedObjectType = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
+			return InternalAccessCheck(access, objectType, inheritedObjectType, scope, sid);
 		}
 		public bool AccessCheck(Access access, AttributeType attribute, ClassType applyToClass, AccessScope scope, SecurityIdentifier sid) {
-			var rai = attribute == null ? Guid.Empty : attribute.SchemaGuid;
-			var atc = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
-			return InternalAccessCheck(access, rai, atc, scope, sid);
+			var objectType = attribute == null ? Guid.Empty : attribute.SchemaGuid;
+			var inheritedObjectType = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
+			return InternalAccessCheck(access, objectType, inheritedObjectType, scope, sid);
 		}
 		/// <summary>
 		/// Extended rights need their own rule keyed by the right's GUID, so each is checked
 		/// separately; the plain permission bits are then checked together with no object type.
 		/// </summary>
 		public bool AccessCheck(Access access, ClassType applyToClass, AccessScope scope, SecurityIdentifier sid) {
-			var atc = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
+			var inheritedObjectType = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
 			var permissionRights = Access.FullControl | Access.WriteProperty | Access.ReadProperty | Access.CreateChild | Access.Delete | Access.DeleteChild | Access.DeleteTree | Access.ModifyPermission;
 			// With no recognised bits in access nothing is checked and the result stays true.
 			var result = true;
 			if ((access & Access.ResetPassword) != 0)
-				result = InternalAccessCheck(Access.ResetPassword, ExtendedRight.ResetPassword.Guid, atc, scope, sid);
+				result = InternalAccessCheck(Access.ResetPassword, ExtendedRight.ResetPassword.Guid, inheritedObjectType, scope, sid);
 			// Each later check runs only while result is still true, so the first denied right
 			// ends the checks and the rest are skipped.
 			if (result && (access & Access.ChangePassword) != 0)
-				result &= InternalAccessCheck(Access.ChangePassword, ExtendedRight.ChangePassword.Guid, atc, scope, sid);
+				result &= InternalAccessCheck(Access.ChangePassword, ExtendedRight.ChangePassword.Guid, inheritedObjectType, scope, sid);
 			if (result && (access & Access.SendAs) != 0)
-				result &= InternalAccessCheck(Access.SendAs, ExtendedRight.SendAs.Guid, atc, scope, sid);
+				result &= InternalAccessCheck(Access.SendAs, ExtendedRight.SendAs.Guid, inheritedObjectType, scope, sid);
 			if (result && (access & Access.ReceiveAs) != 0)
-				result &= InternalAccessCheck(Access.ReceiveAs, ExtendedRight.ReceiveAs.Guid, atc, scope, sid);
+				result &= InternalAccessCheck(Access.ReceiveAs, ExtendedRight.ReceiveAs.Guid, inheritedObjectType, scope, sid);
 			// Only the permissionRights bits are passed on; extended-right bits were handled above
 			// and would otherwise be checked again without their GUID.
 			if (result && (access & permissionRights) != 0)
-				result &= InternalAccessCheck(access & permissionRights, Guid.Empty, atc, scope, sid);
+				result &= InternalAccessCheck(access & permissionRights, Guid.Empty, inheritedObjectType, scope, sid);
 			return result;
 		}
 		/// <summary>
@@ -88,32 +88,32 @@ namespace TaldaNo.Connector.Core.DirectoryServices {
 		[Obsolete("Use SecurityIdentifier instead")]
 		public void AddAccessRule(Access access, AccessScope scope, Sid sid) => AddAccessRule(access, scope, new SecurityIdentifier(sid.ToString()));
 		public void AddAccessRule(Access access, AttributeType attribute, ClassType applyToClass, AccessScope scope, SecurityIdentifier sid) {
-			var rai = attribute == null ? Guid.Empty : attribute.SchemaGuid;
-			var atc = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
-			InternalAddAccessRule(access, rai, atc, scope, sid);
+			var objectType = attribute == null ? Guid.Empty : attribute.SchemaGuid;
+			var inheritedObjectType = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
+			InternalAddAccessRule(access, objectType, inheritedObjectType, scope, sid);
 		}
 		public void AddAccessRule(Access access, ClassType childClass, ClassType applyToClass, AccessScope scope, SecurityIdentifier sid) {
-			var rai = childClass == null ? Guid.Empty : childClass.SchemaGuid;
-			var atc = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
-			InternalAddAccessRule(access, rai, atc, scope, sid);
+			var objectType = childClass == null ? Guid.Empty : childClass.SchemaGuid;
+			var inheritedObjectType = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
+			InternalAddAccessRule(access, objectType, inheritedObjectType, scope, sid);
 		}
 		/// <summary>
 		/// Writes one rule per extended right plus one rule for the combined permission bits,
 		/// mirroring the matching AccessCheck split.
 		/// </summary>
 		public void AddAccessRule(Access access, ClassType applyToClass, AccessScope scope, SecurityIdentifier sid) {
-			var atc = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
+			var inheritedObjectType = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
 			var permissionRights = Access.FullControl | Access.WriteProperty | Access.ReadProperty | Access.CreateChild | Access.Delete | Access.DeleteChild | Access.DeleteTree | Access.ModifyPermission;
 			if ((access & Access.ResetPassword) != 0)
-				InternalAddAccessRule(Access.ResetPassword, ExtendedRight.ResetPassword.Guid, atc, scope, sid);
+				InternalAddAccessRule(Access.ResetPassword, ExtendedRight.ResetPassword.Guid, inheritedObjectType, scope, sid);
 			if ((access & Access.ChangePassword) != 0)
-				InternalAddAccessRule(Access.ChangePassword, ExtendedRight.ChangePassword.Guid, atc, scope, sid);
+				InternalAddAccessRule(Access.ChangePassword, ExtendedRight.ChangePassword.Guid, inheritedObjectType, scope, sid);
 			if ((access & Access.SendAs) != 0)
-				InternalAddAccessRule(Access.SendAs, ExtendedRight.SendAs.Guid, atc, scope, sid);
+				InternalAddAccessRule(Access.SendAs, ExtendedRight.SendAs.Guid, inheritedObjectType, scope, sid);
 			if ((access & Access.ReceiveAs) != 0)
-				InternalAddAccessRule(Access.ReceiveAs, ExtendedRight.ReceiveAs.Guid, atc, scope, sid);
+				InternalAddAccessRule(Access.ReceiveAs, ExtendedRight.ReceiveAs.Guid, inheritedObjectType, scope, sid);
 			if ((access & permissionRights) != 0)
-				InternalAddAccessRule(access & permissionRights, Guid.Empty, atc, scope, sid);
+				InternalAddAccessRule(access & permissionRights, Guid.Empty, inheritedObjectType, scope, sid);
 		}
 		/// <summary>
 		/// Like the matching AccessCheck, this writes only ModifyPermission, FullControl and the
@@ -149,32 +149,32 @@ namespace TaldaNo.Connector.Core.DirectoryServices {
 		/// Removes only Allow rules; Deny rules for the same rights remain.
 		/// </summary>
 		public void RemoveAccessRule(Access access, AttributeType attribute, ClassType applyToClass, AccessScope scope, SecurityIdentifier sid) {
-			var rai = attribute == null ? Guid.Empty : attribute.SchemaGuid;
-			var atc = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
-			InternalRemoveAccessRule(access, AccessType.Allow, rai, atc, scope, sid);
+			var objectType = attribute == null ? Guid.Empty : attribute.SchemaGuid;
+			var inheritedObjectType = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
+			InternalRemoveAccessRule(access, AccessType.Allow, objectType, inheritedObjectType, scope, sid);
 		}
 		public void RemoveAccessRule(Access access, ClassType childClass, ClassType applyToClass, AccessScope scope, SecurityIdentifier sid) {
-			var rai = childClass == null ? Guid.Empty : childClass.SchemaGuid;
-			var atc = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
-			InternalRemoveAccessRule(access, AccessType.Allow, rai, atc, scope, sid);
+			var objectType = childClass == null ? Guid.Empty : childClass.SchemaGuid;
+			var inheritedObjectType = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
+			InternalRemoveAccessRule(access, AccessType.Allow, objectType, inheritedObjectType, scope, sid);
 		}
 		/// <summary>
 		/// Uses the same split as AddAccessRule so each removed rule matches the object type it was
 		/// added with.
 		/// </summary>
 		public void RemoveAccessRule(Access access, ClassType applyToClass, AccessScope scope, SecurityIdentifier sid) {
-			var atc = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
+			var inheritedObjectType = applyToClass == null ? Guid.Empty : applyToClass.SchemaGuid;
 			var permissionRights = Access.FullControl | Access.WriteProperty | Access.ReadProperty | Access.CreateChild | Access.Delete | Access.DeleteChild | Access.DeleteTree | Access.ModifyPermission;
 			if ((access & Access.ResetPassword) != 0)
-				InternalRemoveAccessRule(Access.ResetPassword, AccessType.Allow, ExtendedRight.ResetPassword.Guid, atc, scope, sid);
+				InternalRemoveAccessRule(Access.ResetPassword, AccessType.Allow, ExtendedRight.ResetPassword.Guid, inheritedObjectType, scope, sid);
 			if ((access & Access.ChangePassword) != 0)
-				InternalRemoveAccessRule(Access.ChangePassword, AccessType.Allow, ExtendedRight.ChangePassword.Guid, atc, scope, sid);
+				InternalRemoveAccessRule(Access.ChangePassword, AccessType.Allow, ExtendedRight.ChangePassword.Guid, inheritedObjectType, scope, sid);
 			if ((access & Access.SendAs) != 0)
-				InternalRemoveAccessRule(Access.SendAs, AccessType.Allow, ExtendedRight.SendAs.Guid, atc, scope, sid);
+				InternalRemoveAccessRule(Access.SendAs, AccessType.Allow, ExtendedRight.SendAs.Guid, inheritedObjectType, scope, sid);
 			if ((access & Access.ReceiveAs) != 0)
-				InternalRemoveAccessRule(Access.ReceiveAs, AccessType.Allow, ExtendedRight.ReceiveAs.Guid, atc, scope, sid);
+				InternalRemoveAccessRule(Access.ReceiveAs, AccessType.Allow, ExtendedRight.ReceiveAs.Guid, inheritedObjectType, scope, sid);
 			if ((access & permissionRights) != 0)
-				InternalRemoveAccessRule(access & permissionRights, AccessType.Allow, Guid.Empty, atc, scope, sid);
+				InternalRemoveAccessRule(access & permissionRights, AccessType.Allow, Guid.Empty, inheritedObjectType, scope, sid);
 		}
 		/// <summary>
 		/// Removes only what the matching AddAccessRule adds; other permission bits are ignored.
@@ -193,13 +193,13 @@ namespace TaldaNo.Connector.Core.DirectoryServices {
 		/// ApplyToClass is read without a null check, so it must be set.
 		/// </summary>
 		public void RemoveAccessRule(IAccessRule rule) {
-			var rai = rule.Attribute != null && rule.Attribute.SchemaGuid != Guid.Empty
+			var objectType = rule.Attribute != null && rule.Attribute.SchemaGuid != Guid.Empty
 					  ? rule.Attribute.SchemaGuid
 					  : rule.ChildClass != null && rule.ChildClass.SchemaGuid != Guid.Empty
 						? rule.ChildClass.SchemaGuid
 						: Guid.Empty;
-			var atc = rule.ApplyToClass.SchemaGuid;
-			InternalRemoveAccessRule(rule.Access, rule.AccessType, rai, atc, rule.Scope, rule.Trustee);
+			var inheritedObjectType = rule.ApplyToClass.SchemaGuid;
+			InternalRemoveAccessRule(rule.Access, rule.AccessType, objectType, inheritedObjectType, rule.Scope, rule.Trustee);
 		}
 		public abstract ICollection<IAccessRule> GetAccessRules();
 		public abstract byte[] GetBinaryForm();

@@ -184,12 +184,12 @@ namespace TaldaNo.Connector.Core.DirectoryServices
         /// <returns>A string represents the active directory path.</returns>
         private static string GetADsPath(string server, string objectName)
         {
-            string termplate = (server == null || server.Length <= 0) ? "LDAP://{1}" : "LDAP://{0}/{1}";
+            string template = (server == null || server.Length <= 0) ? "LDAP://{1}" : "LDAP://{0}/{1}";
             // Only '/' is passed for escaping, since in an ADsPath it separates the server part
             // from the object name.
             char[] escapeChars = new char[] { '/' };
             string objectNameEscaped = DirectoryObject.EscapeDN(objectName, escapeChars);
-            return string.Format(CultureInfo.InvariantCulture, termplate, server, objectNameEscaped);
+            return string.Format(CultureInfo.InvariantCulture, template, server, objectNameEscaped);
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices {
             IntPtr sidPtr = IntPtr.Zero;
             try {
                 sidPtr = Marshal.AllocHGlobal(sidBytes.Length);
-                Marshal.Copy(sidBytes, 0, sidPtr, (int)(sidBytes.Length));
+                Marshal.Copy(sidBytes, 0, sidPtr, sidBytes.Length);
                 // On failure the Win32 last error becomes an HRESULT and is thrown, so a byte
                 // array that is not a valid SID never produces an instance.
                 if ((NativeMethods.ConvertSidToStringSid(sidPtr, ref result.m_sid) == false)) {

@@ -422,7 +422,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices.ActiveDirectory
 
             // The keys must match GetObjectData exactly. The trust maps, trust relations and m_pdc
             // are not stored, so they are rebuilt lazily after deserialization.
-            m_dc = (string) info.GetString("ADDomain::m_dc");
+            m_dc = info.GetString("ADDomain::m_dc");
             m_domainControllers = (ICollection<string>) info.GetValue("ADDomain::m_domainControllers", typeof(ICollection<string>));
             m_mitTrusts = (ICollection<string>) info.GetValue("ADDomain::m_mitTrusts", typeof(ICollection<string>));
             m_systemContainer = (DirectoryObject) info.GetValue("ADDomain::m_systemContainer", typeof(DirectoryObject));

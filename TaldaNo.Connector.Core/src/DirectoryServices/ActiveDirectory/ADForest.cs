@@ -1105,27 +1105,27 @@ namespace TaldaNo.Connector.Core.DirectoryServices.ActiveDirectory
 
 			protected override bool IsValidKey(string key)
 			{
-				bool flag = false;
+				bool isValid = false;
 				this.Bind();
-				flag =
-					flag
+				isValid =
+					isValid
 					||
 					m_domainNameToDomain.ContainsKey(key)
 					||
 					m_ncNameToDomain.ContainsKey(key);
-				if (!flag)
+				if (!isValid)
 				{
 					// Check the domain names irrespective of the case.
 					foreach (string domName in m_domainNameToDomain.Keys)
 					{
 						if (String.Equals(domName, key, StringComparison.OrdinalIgnoreCase))
 						{
-							flag = true;
+							isValid = true;
 							break;
 						}
 					}
 				}
-				return flag;
+				return isValid;
 			}
 
 			#endregion
@@ -1268,7 +1268,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices.ActiveDirectory
 					filter = SearchFilter.And(
 						// ClassType: crossRef
 						SearchFilter.IsClass(ClassType.CrossRef),
-						SearchFilter.BitwiseAnd(AttributeType.SystemFlags, 2u));
+						SearchFilter.BitwiseAnd(AttributeType.SystemFlags, ADDomain.MASK_SYSTEM_FLAGS_DOMAIN));
 					DirectoryObject configContext = m_forest.ConfigurationContainer;
 					using (IDirectoryObjectCollection objects =
 						configContext.Find(SearchScope.Subtree, filter,
