@@ -461,12 +461,12 @@ namespace TaldaNo.Connector.Core
             /// </summary>
             internal static SafeCryptProvHandle AcquireMachineContext(string keyContainerName, string providerName, uint providerType)
             {
-                SafeCryptProvHandle saferphProv;
+                SafeCryptProvHandle provHandle;
 
                 const uint dwFlags = CRYPT_MACHINE_KEYSET;
 
                 bool acquireSuccess = SafeNativeMethods.CryptAcquireContextW(
-                    out saferphProv,
+                    out provHandle,
                     keyContainerName,
                     providerName,
                     providerType,
@@ -481,7 +481,7 @@ namespace TaldaNo.Connector.Core
                     // container already exists. It opens the existing container with the same
                     // flags, minus the request for a new keyset.
                     acquireSuccess = SafeNativeMethods.CryptAcquireContextW(
-                        out saferphProv,
+                        out provHandle,
                         keyContainerName,
                         providerName,
                         providerType,
@@ -500,7 +500,7 @@ namespace TaldaNo.Connector.Core
                     }
                 }
 
-                return saferphProv;
+                return provHandle;
             }
             protected override bool ReleaseHandle()
             {

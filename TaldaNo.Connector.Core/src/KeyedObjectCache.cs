@@ -248,8 +248,8 @@ namespace TaldaNo.Connector.Core
 						cullthese.Add(k.Key);
 					}
 				} catch (Exception ex) {
-					object[] E2 = { k.Key, ex };
-					logger.WarnFormat("Removing cache key '{0}' due to exception. Ex: {1}", E2);
+					object[] logArgs = { k.Key, ex };
+					logger.WarnFormat("Removing cache key '{0}' due to exception. Ex: {1}", logArgs);
 
 					cullthese.Add(k.Key);
 				}
@@ -269,8 +269,8 @@ namespace TaldaNo.Connector.Core
 						Remove(key);
 					}
 				} catch (Exception ex) {
-					object[] E2 = { key, ex };
-					logger.WarnFormat("Removing cache key '{0}' due to exception when rechecking removed keys. Ex: {1}", E2);
+					object[] logArgs = { key, ex };
+					logger.WarnFormat("Removing cache key '{0}' due to exception when rechecking removed keys. Ex: {1}", logArgs);
 
 					Remove(key);
 				}

@@ -280,13 +280,13 @@ namespace TaldaNo.Connector.Core
                         // The most specific filter wins. "A.B.C" tries "A.B.C", then "A.B", then
                         // "A", then ".", so a "." entry acts as a catch-all. If nothing matches,
                         // the global level alone decides.
-                        string m_entry = className;
-                        LoggingLevel m_levelSwitch;
+                        string entry = className;
+                        LoggingLevel levelSwitch;
                         while (true)
                         {
-                            if (m_filters.TryGetValue(m_entry, out m_levelSwitch))
+                            if (m_filters.TryGetValue(entry, out levelSwitch))
                             {
-                                if ((((int)tracingEventType & (int)m_levelSwitch) != 0))
+                                if ((((int)tracingEventType & (int)levelSwitch) != 0))
                                 {
                                     break;
                                 }
@@ -294,12 +294,12 @@ namespace TaldaNo.Connector.Core
                                 // message even when the global level allows it.
                                 return;
                             }
-                            if (m_entry == ".")
+                            if (entry == ".")
                             {
                                 break;
                             }
-                            int dotIndex = m_entry.LastIndexOf('.');
-                            m_entry = (dotIndex == -1) ? "." : m_entry.Substring(0, dotIndex);
+                            int dotIndex = entry.LastIndexOf('.');
+                            entry = (dotIndex == -1) ? "." : entry.Substring(0, dotIndex);
                         }
 
                     }
@@ -312,10 +312,10 @@ namespace TaldaNo.Connector.Core
                         object globalOpId = GlobalOperationId;
                         string operationOut = opId != null ? "{" + opId + "}" : string.Empty;
                         string globalOperationOut = globalOpId != null ? ",{" + globalOpId + "}" : string.Empty;
-                        string className2 = method == null || method.DeclaringType == null ? "<Unknown class>" : method.DeclaringType.Name;
-                        string method2 = method == null ? "<Unknown method>" : method.Name;
+                        string shortClassName = method == null || method.DeclaringType == null ? "<Unknown class>" : method.DeclaringType.Name;
+                        string methodName = method == null ? "<Unknown method>" : method.Name;
                         int threadId = Thread.CurrentThread.ManagedThreadId;
-                        string syslogLine = string.Format("[{0}] {1}[{2},{3}{4}] {5}: {6}{7}.{8}", FormatDateTime(DateTime.Now), m_moduleName, m_id, threadId, globalOperationOut, tracingEventType, operationOut, className2, method2);
+                        string syslogLine = string.Format("[{0}] {1}[{2},{3}{4}] {5}: {6}{7}.{8}", FormatDateTime(DateTime.Now), m_moduleName, m_id, threadId, globalOperationOut, tracingEventType, operationOut, shortClassName, methodName);
                         //break up the string into separate lines for better trace logging
                         foreach (string line in stringToLog.Split(new[] { '\n', '\r' }))
                         {

@@ -313,16 +313,14 @@ namespace TaldaNo.Connector.Core
         #region object retriever
         private static T GetObjectOrDefault<T>(object value, T defval)
         {
-            object obtain = value;
             // Requires the exact stored type and does no conversion. For example, a number stored
             // as a string and read as int gives defval.
-            return (obtain is T) ? (T)obtain : defval;
+            return (value is T) ? (T)value : defval;
         }
 
         private static T GetObjectOrDefault<T>(object value, T defval, Predicate<object> predicate)
         {
-            object obtain = value;
-            return predicate(value) ? (T)obtain : defval;
+            return predicate(value) ? (T)value : defval;
         }
 
         private static T GetObjectOrDefault<T>(object value, T defval, Predicate<object> predicate, Func<object, T> func)

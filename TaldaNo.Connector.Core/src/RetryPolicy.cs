@@ -35,8 +35,7 @@ namespace TaldaNo.Connector.Core
             {
                 this.shouldRetry = (int currentRetryCount, Exception lastException, out TimeSpan retryInterval) =>
                 {
-                    T errorDetectionStrategy = this.errorDetectionStrategy;
-                    if (!errorDetectionStrategy.IsTransient(lastException))
+                    if (!this.errorDetectionStrategy.IsTransient(lastException))
                     {
                         retryInterval = TimeSpan.Zero;
                         return false;
@@ -54,18 +53,17 @@ namespace TaldaNo.Connector.Core
         {
             this.shouldRetry = (int currentRetryCount, Exception lastException, out TimeSpan retryInterval) =>
             {
-                T errorDetectionStrategy = this.errorDetectionStrategy;
-                if (!errorDetectionStrategy.IsTransient(lastException) || currentRetryCount >= retryCount)
+                if (!this.errorDetectionStrategy.IsTransient(lastException) || currentRetryCount >= retryCount)
                 {
                     retryInterval = TimeSpan.Zero;
                     return false;
                 }
                 // Random.Next excludes its upper bound. For example, deltaBackoff 10 s draws r
                 // from 8000 to 11999 ms. Retry 0 adds 0, retry 1 adds r, and retry 2 adds 3r.
-                var num = (int)((Math.Pow(2.0, (double)currentRetryCount) - 1.0) * (double)Random.Instance.Next((int)((double)deltaBackoff.TotalMilliseconds * 0.8), (int)((double)deltaBackoff.TotalMilliseconds * 1.2)));
+                var backoffIncrement = (int)((Math.Pow(2.0, (double)currentRetryCount) - 1.0) * (double)Random.Instance.Next((int)(deltaBackoff.TotalMilliseconds * 0.8), (int)(deltaBackoff.TotalMilliseconds * 1.2)));
                 // The sum is added to minBackoff and capped at maxBackoff. For example, min 1 s,
                 // max 30 s and r 10000 give delays of 1 s, 11 s, then 30 s.
-                retryInterval = TimeSpan.FromMilliseconds((double)(int)Math.Min(minBackoff.TotalMilliseconds + (double)num, maxBackoff.TotalMilliseconds));
+                retryInterval = TimeSpan.FromMilliseconds((double)(int)Math.Min(minBackoff.TotalMilliseconds + (double)backoffIncrement, maxBackoff.TotalMilliseconds));
                 return true;
             };
         }
@@ -74,8 +72,7 @@ namespace TaldaNo.Connector.Core
         {
             this.shouldRetry = (int currentRetryCount, Exception lastException, out TimeSpan retryInterval) =>
             {
-                T errorDetectionStrategy = this.errorDetectionStrategy;
-                if (!errorDetectionStrategy.IsTransient(lastException) || currentRetryCount >= retryCount)
+                if (!this.errorDetectionStrategy.IsTransient(lastException) || currentRetryCount >= retryCount)
                 {
                     retryInterval = TimeSpan.Zero;
                     return false;
@@ -101,13 +98,13 @@ namespace TaldaNo.Connector.Core
                     action();
                     return;
                 }
-                catch (RetryLimitExceededException e2)
+                catch (RetryLimitExceededException retryLimitEx)
                 {
                     // An action throws RetryLimitExceededException to stop retrying at once. Its
                     // inner exception is rethrown; without one the call returns normally.
-                    if (e2.InnerException != null)
+                    if (retryLimitEx.InnerException != null)
                     {
-                        throw e2.InnerException;
+                        throw retryLimitEx.InnerException;
                     }
                     return;
                 }
@@ -146,11 +143,11 @@ namespace TaldaNo.Connector.Core
                     action(arg);
                     return;
                 }
-                catch (RetryLimitExceededException e2)
+                catch (RetryLimitExceededException retryLimitEx)
                 {
-                    if (e2.InnerException != null)
+                    if (retryLimitEx.InnerException != null)
                     {
-                        throw e2.InnerException;
+                        throw retryLimitEx.InnerException;
                     }
                     return;
                 }
@@ -182,11 +179,11 @@ namespace TaldaNo.Connector.Core
                 {
                     return func();
                 }
-                catch (RetryLimitExceededException e2)
+                catch (RetryLimitExceededException retryLimitEx)
                 {
-                    if (e2.InnerException != null)
+                    if (retryLimitEx.InnerException != null)
                     {
-                        throw e2.InnerException;
+                        throw retryLimitEx.InnerException;
                     }
                     // With no inner exception the caller gets default(R), not a result of func.
                     return default(R);

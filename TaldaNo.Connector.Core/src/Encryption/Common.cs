@@ -76,7 +76,7 @@ namespace TaldaNo.Connector.Core.Encryption
         {
             BinaryReader reader = new BinaryReader(inputStream);
             byte signature = reader.ReadByte();
-            if (signature != 255)
+            if (signature != Formatting.ENCRYPTION_SIGNATURE_BYTE)
                 throw new InvalidEncryptionSignatureException($"Invalid encryption signature ({signature}); " +
                     $"expected ({(byte)255}).");
 
@@ -266,7 +266,7 @@ namespace TaldaNo.Connector.Core.Encryption
             }
 
             BinaryWriter writer = new BinaryWriter(outputStream);
-            writer.Write((byte)255);     // Signature
+            writer.Write(Formatting.ENCRYPTION_SIGNATURE_BYTE);     // Signature
             writer.Write(version);       // Version
             writer.Write(helper.Key.KeyId);  // Key used for encryption
 
@@ -311,7 +311,7 @@ namespace TaldaNo.Connector.Core.Encryption
             using (MemoryStream memory = new MemoryStream())
             {
                 var writer = new BinaryWriter(memory);
-                writer.Write((byte)255);
+                writer.Write(Formatting.ENCRYPTION_SIGNATURE_BYTE);
                 writer.Write(version);
                 writer.Flush();
                 result = Convert.ToBase64String(memory.ToArray()).TrimEnd('=');

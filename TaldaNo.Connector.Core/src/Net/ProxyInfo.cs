@@ -501,11 +501,11 @@ namespace TaldaNo.Connector.Core.Net
                 throw new Exception(string.Format("Unable to read response headers, {0} bytes read without header end.", read.Count));
             }
 
-            byte[] ret = read.ToArray();
-            string headers = Encoding.ASCII.GetString(ret);
+            byte[] headerBytes = read.ToArray();
+            string headers = Encoding.ASCII.GetString(headerBytes);
 
-            bool setting = CoreSettingsManager.GetSetting("Mag.Core.NetworkProxy.TraceTraffic", false);
-            if (setting)
+            bool traceTraffic = CoreSettingsManager.GetSetting("Mag.Core.NetworkProxy.TraceTraffic", false);
+            if (traceTraffic)
             {
                 s_logger.DebugFormat("Response: {0}", headers);
             }
@@ -529,8 +529,8 @@ namespace TaldaNo.Connector.Core.Net
             requestHeaders.AppendFormat("\r\n");
 
             string requestString = requestHeaders.ToString();
-            bool setting = CoreSettingsManager.GetSetting("Mag.Core.NetworkProxy.TraceTraffic", false);
-            if (setting)
+            bool traceTraffic = CoreSettingsManager.GetSetting("Mag.Core.NetworkProxy.TraceTraffic", false);
+            if (traceTraffic)
             {
                 // Credentials are masked as "***" in the trace, keeping only the scheme name.
                 s_logger.DebugFormat("Sending: {0}", Regex.Replace(requestString, @"(Proxy-Authorization: \S+ )[^\r\n]*", "$1***"));
