@@ -62,7 +62,7 @@ namespace TaldaNo.Connector.Core.Data
         {
             Contract.IsNotNull(entities, "entities");
             // Evaluated lazily, so each enumeration builds new models.
-            return entities.Select(exp => EntityToModel<T>(exp, propTranslator));
+            return entities.Select(entity => EntityToModel<T>(entity, propTranslator));
         }
 
 

@@ -28,10 +28,10 @@ namespace TaldaNo.Connector.Rpc
 			/// </summary>
 			private static RpcInfo GetCallInfo(IInvocation invocation, string methodName)
 			{
-				int item;
+				int timeoutSeconds;
 				RpcInfo result = new RpcInfo
 				{
-					RpcClientVersion = 2,
+					RpcClientVersion = RpcInfo.CURRENT_CLIENT_VERSION,
 					TypeFullName = TypeSystem.GetTypeName(invocation.Method.ReflectedType),
 					MethodShortName = methodName,
 					TxId = CommonAppenderHelper.GetTxId()
@@ -40,20 +40,20 @@ namespace TaldaNo.Connector.Rpc
 				{
 					if (ServiceSecurityContext.Current == null)
 					{
-						Dictionary<string, string> dictionary = ThreadContext.Value<Dictionary<string, string>>("call_ctx", () => null as Dictionary<string, string>);
-						if (dictionary != null)
+						Dictionary<string, string> callContext = ThreadContext.Value<Dictionary<string, string>>("call_ctx", () => null as Dictionary<string, string>);
+						if (callContext != null)
 						{
-							result.WindowsIdentityName = dictionary.GetValueOrDefault("call_ctx_username");
-							result.FromIP = dictionary.GetValueOrDefault("call_ctx_fromip");
-							result.SID = dictionary.GetValueOrDefault("call_ctx_sid");
-							result.UserDisplayName = dictionary.GetValueOrDefault("call_ctx_userdesc");
-							result.UserDS = dictionary.GetValueOrDefault("call_ctx_dsname");
-							result.HostName = dictionary.GetValueOrDefault("call_ctx_hostname");
+							result.WindowsIdentityName = callContext.GetValueOrDefault("call_ctx_username");
+							result.FromIP = callContext.GetValueOrDefault("call_ctx_fromip");
+							result.SID = callContext.GetValueOrDefault("call_ctx_sid");
+							result.UserDisplayName = callContext.GetValueOrDefault("call_ctx_userdesc");
+							result.UserDS = callContext.GetValueOrDefault("call_ctx_dsname");
+							result.HostName = callContext.GetValueOrDefault("call_ctx_hostname");
 							// A missing, null or non-numeric timeout leaves
 							// OperationTimeoutSeconds at its default.
-							if (dictionary.ContainsKey("call_ctx_optimeoutsec") && dictionary["call_ctx_optimeoutsec"] != null && int.TryParse(dictionary["call_ctx_optimeoutsec"], out item))
+							if (callContext.ContainsKey("call_ctx_optimeoutsec") && callContext["call_ctx_optimeoutsec"] != null && int.TryParse(callContext["call_ctx_optimeoutsec"], out timeoutSeconds))
 							{
-								result.OperationTimeoutSeconds = item;
+								result.OperationTimeoutSeconds = timeoutSeconds;
 							}
 						}
 					}
@@ -92,13 +92,11 @@ namespace TaldaNo.Connector.Rpc
 			{
 				try
 				{
-					RpcResult result = JsonConvert.DeserializeObject<RpcResult>(resultJson, InterfaceRpcClient<InterfaceType>.s_serializerSettings);
-					return result;
+					return JsonConvert.DeserializeObject<RpcResult>(resultJson, InterfaceRpcClient<InterfaceType>.s_serializerSettings);
 				}
 				catch (JsonSerializationException)
 				{
-					RpcResult result = JsonConvert.DeserializeObject<RpcResult>(resultJson);
-					return result;
+					return JsonConvert.DeserializeObject<RpcResult>(resultJson);
 				}
 				catch (Exception ex)
 				{
@@ -111,37 +109,37 @@ namespace TaldaNo.Connector.Rpc
 
 			public void Intercept(IInvocation invocation)
 			{
-				string text = invocation.Method.Name;
-				List<JsonArgument> list = null;
+				string methodName = invocation.Method.Name;
+				List<JsonArgument> arguments = null;
 				// Accumulates serialization time only; it is not read later in this method.
-				long num = 0L;
+				long serializationTicks = 0L;
 				// Parameterless methods send a null argument list, which serializes as "null".
 				if (invocation.Method.GetParameters().Length != 0)
 				{
-					long num2 = Timing.Now();
-					list = new List<JsonArgument>();
+					long argumentsStart = Timing.Now();
+					arguments = new List<JsonArgument>();
 					ParameterInfo[] parameters = invocation.Method.GetParameters();
 					for (int i = 0; i < parameters.Length; i++)
 					{
-						list.Add(new JsonArgument
+						arguments.Add(new JsonArgument
 						{
 							Name = parameters[i].Name,
 							Type = TypeSystem.GetTypeName(parameters[i].ParameterType),
 							Json = JsonConvert.SerializeObject(invocation.GetArgumentValue(i))
 						});
 					}
-					num += Timing.Now() - num2;
+					serializationTicks += Timing.Now() - argumentsStart;
 				}
-				RpcInfo rpcInfo = GetCallInfo(invocation, text);
+				RpcInfo rpcInfo = GetCallInfo(invocation, methodName);
 				RpcResult result = new RpcResult();
-				long num3 = Timing.Now();
+				long callInfoStart = Timing.Now();
 				string callInfo = JsonConvert.SerializeObject(rpcInfo);
-				string args = JsonConvert.SerializeObject(list);
-				num += Timing.Now() - num3;
-				result = InterfaceRpcClient<InterfaceType>.InterceptedRpcClient.GetRpcResult(m_endpoint.ExecuteJsonMethod(text, callInfo, args), invocation.Method.ReflectedType.FullName, text);
+				string args = JsonConvert.SerializeObject(arguments);
+				serializationTicks += Timing.Now() - callInfoStart;
+				result = InterfaceRpcClient<InterfaceType>.InterceptedRpcClient.GetRpcResult(m_endpoint.ExecuteJsonMethod(methodName, callInfo, args), invocation.Method.ReflectedType.FullName, methodName);
 				// Runs before return handling, so a remote exception surfaces instead of a default
 				// return value.
-				result.ThrowIfNecessary(text);
+				result.ThrowIfNecessary(methodName);
 				if (invocation.Method.ReturnType != typeof(void))
 				{
 					if (result.Result != null)

@@ -155,14 +155,14 @@ namespace TaldaNo.Connector.Rpc
 						result = new byte[response.ContentLength];
 						// Read may return fewer bytes than asked, so the loop keeps reading until
 						// the declared length is filled.
-						for (int num = 0; num < response.ContentLength; )
+						for (int offset = 0; offset < response.ContentLength; )
 						{
-							int read = binaryReader.Read(result, num, (int)(response.ContentLength - num));
+							int read = binaryReader.Read(result, offset, (int)(response.ContentLength - offset));
 							if (read <= 0)
 							{
 								throw new EndOfStreamException();
 							}
-							num += read;
+							offset += read;
 						}
 					}
 				}

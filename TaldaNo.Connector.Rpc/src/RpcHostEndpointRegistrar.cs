@@ -49,8 +49,7 @@ namespace TaldaNo.Connector.Rpc
                     }
                 }
 
-                var r = GetControllerFromCache(cacheKey, rpcInfo, args);
-                return r;
+                return GetControllerFromCache(cacheKey, rpcInfo, args);
             }
         }
 
@@ -140,8 +139,7 @@ namespace TaldaNo.Connector.Rpc
                             {
                                 throw new ArgumentException(string.Format("Argument {0} of type '{1}' does not match the parameters of method '{2}'", ndx, actualArgs[ndx].Type, method.Name));
                             }
-                            object o = JsonConvert.DeserializeObject(actualArgs[ndx].Json, t);
-                            args[ndx] = o;
+                            args[ndx] = JsonConvert.DeserializeObject(actualArgs[ndx].Json, t);
                         }
                     }
 
@@ -204,8 +202,7 @@ namespace TaldaNo.Connector.Rpc
                     var t = s_controllerTypeAndMethodInfoCache[cacheKey].FirstOrDefault(tp => DoesMethodMatch(tp.Item2, rpcInfo.MethodShortName, args));
                     if (t != null)
                     {
-                        Tuple<IRpcController, MethodInfo> retval = new Tuple<IRpcController, MethodInfo>((Activator.CreateInstance(t.Item1) as IRpcController), t.Item2);
-                        return retval;
+                        return new Tuple<IRpcController, MethodInfo>((Activator.CreateInstance(t.Item1) as IRpcController), t.Item2);
                     }
                     return null;
                 }
@@ -295,24 +292,24 @@ namespace TaldaNo.Connector.Rpc
             return JsonConvert.SerializeObject(new RpcResult { RpcError = RpcResult.RpcLayerError.RemoteProcedureNotFound });
         }
         
-        private object InvokeRpcCall(RpcContext context, MethodInfo method, IRpcController obj, object[] actualArgs, bool serializeResult, RpcCallBehaviorAttribute callBehavior)
+        private object InvokeRpcCall(RpcContext context, MethodInfo method, IRpcController controller, object[] actualArgs, bool serializeResult, RpcCallBehaviorAttribute callBehavior)
         {
             try
             {
                 RpcContext = context;
                 try
                 {
-                    obj.PreInvoke(context);
+                    controller.PreInvoke(context);
 
                     ValidateAnonymousAvailability(callBehavior);
                     
-                    obj.Authorize(context);
+                    controller.Authorize(context);
                     
-                    context.Result = DoRpc(obj, method, actualArgs);
+                    context.Result = DoRpc(controller, method, actualArgs);
                 }
                 finally
                 {
-                    obj.PostInvoke(context);
+                    controller.PostInvoke(context);
                 }
 
                 if (!serializeResult)

@@ -28,7 +28,7 @@ namespace TaldaNo.Connector.Rpc
             {
                 binding.Security.Message.ClientCredentialType = MessageCredentialType.Certificate;
             }
-            binding.MaxReceivedMessageSize = 2147483647;
+            binding.MaxReceivedMessageSize = Int32.MaxValue;
             binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
             Uri serviceAddress = new Uri(listenUri);
             ServiceHost host = new ServiceHost(typeof(TcpWcfHost), serviceAddress);
@@ -127,8 +127,8 @@ namespace TaldaNo.Connector.Rpc
             NetTcpBinding binding = new NetTcpBinding();
             binding.Security.Mode = SecurityMode.Transport;
             binding.Security.Transport.ClientCredentialType = TcpClientCredentialType.Windows;
-            binding.MaxReceivedMessageSize = 2147483647;
-            binding.MaxBufferPoolSize = 2147483647;
+            binding.MaxReceivedMessageSize = Int32.MaxValue;
+            binding.MaxBufferPoolSize = Int32.MaxValue;
             binding.MaxBufferSize = Int32.MaxValue;
             
             binding.ReaderQuotas.MaxArrayLength = Int32.MaxValue;

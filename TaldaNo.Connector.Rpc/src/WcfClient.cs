@@ -263,8 +263,7 @@ namespace TaldaNo.Connector.Rpc
             where InterfaceType : class
         {
             WcfClient client = new WcfClient(channel, uri);
-            InterfaceType retval = InterfaceRpcClient<InterfaceType>.GetClient(client);
-            return retval;
+            return InterfaceRpcClient<InterfaceType>.GetClient(client);
         }
 
         private static ChannelFactory<IWcfRpcChannel> GetHttpClientChannelFactory(string url)

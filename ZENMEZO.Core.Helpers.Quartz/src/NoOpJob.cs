@@ -20,13 +20,13 @@ namespace ZENMEZO.Core.Helpers.Quartz
             var callback = context.MergedJobDataMap[BackgroundJobManager.TimedJobCallbackPropName];
 
             var cancellableCallback = callback as BackgroundJobManager.TimedCancellableJobDelegate;
-            var callbackCallback = callback as BackgroundJobManager.TimedJobDelegate;
+            var plainCallback = callback as BackgroundJobManager.TimedJobDelegate;
 
             // A cancellable delegate is preferred. If the stored value matches neither delegate
             // type, nothing runs.
             if (cancellableCallback == null)
             {
-                callbackCallback?.Invoke();
+                plainCallback?.Invoke();
             }
             else
             {
