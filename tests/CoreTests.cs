@@ -57,7 +57,6 @@ namespace Security.Tests
             return condition();
         }
 
-        // Each case uses its own key type: the cache and its sweep timer are static per closed type.
         [Fact]
         public void CacheSweepRemovesExpiredEntries()
         {
@@ -69,6 +68,17 @@ namespace Security.Tests
             Assert.True(WaitFor(() => !cache.Contains("a")));
             Assert.True(entry.Invalidated);
             Assert.True(cache.Contains("forever"));
+        }
+
+        [Fact]
+        public void CachesOfOneTypeKeepTheirOwnEntriesAndSweeps()
+        {
+            var first = new KeyedObjectCache<Guid, Entry>(TimeSpan.FromMilliseconds(30));
+            first.Add(Guid.Empty, new Entry { TimeToLive = TimeSpan.FromMilliseconds(300) });
+            var second = new KeyedObjectCache<Guid, Entry>(TimeSpan.FromHours(1));
+            second.Add(Guid.Empty, new Entry());
+            Assert.True(WaitFor(() => !first.Contains(Guid.Empty)));
+            Assert.True(second.Contains(Guid.Empty));
         }
 
         [Fact]

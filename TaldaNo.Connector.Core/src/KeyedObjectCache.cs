@@ -24,7 +24,7 @@ namespace TaldaNo.Connector.Core
 		/// 
 		/// <p>Synchronized internally</p>
 		/// </summary>
-		protected static ConcurrentDictionary<KeyType, CacheType> m_cache = new ConcurrentDictionary<KeyType, CacheType>();
+		protected ConcurrentDictionary<KeyType, CacheType> m_cache = new ConcurrentDictionary<KeyType, CacheType>();
 
 		/// <summary>
 		/// Count of number of cached objects
@@ -58,7 +58,7 @@ namespace TaldaNo.Connector.Core
 		/// <summary>
 		/// m_invalidate_timer is a ticker that sweeps recently cached items
 		/// </summary>
-		private static Timer m_invalidate_timer = null; 
+		private Timer m_invalidate_timer = null; 
         #region Constructors
 
 		/// <summary>
