@@ -125,6 +125,29 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void UnknownMethodIsAnsweredByTheNotFoundCallback()
+        {
+            string callInfo = JsonConvert.SerializeObject(new RpcInfo { TypeFullName = typeof(RpcProbeController).AssemblyQualifiedName, RpcClientVersion = 2 });
+            RpcHostEndpointRegistrar.RemoteMethodNotFoundCallback = (string method, string info, string args, out string result) =>
+            {
+                result = JsonConvert.SerializeObject(new { Result = method });
+                return true;
+            };
+            try
+            {
+                using (var web = new WebClient())
+                {
+                    byte[] reply = web.UploadValues(m_f.Stub.RestUrl, new NameValueCollection { { "method", "Missing" }, { "callInfo", callInfo }, { "args", "[]" } });
+                    Assert.Equal("Missing", (string)JObject.Parse(Encoding.UTF8.GetString(reply))["Result"]);
+                }
+            }
+            finally
+            {
+                RpcHostEndpointRegistrar.RemoteMethodNotFoundCallback = null;
+            }
+        }
+
+        [Fact]
         public void FireAndForgetReturnsBeforeTheMethodRuns()
         {
             Call("tcp", api => api.Fire("fired"));

@@ -334,12 +334,14 @@ namespace TaldaNo.Connector.Rpc
                 return GetNotFoundRpcResult();
             }
 
-            if (RemoteMethodNotFoundCallback(methodName, callInfoJson, argumentJson, resultJson)) return resultJson;
+            if (RemoteMethodNotFoundCallback(methodName, callInfoJson, argumentJson, out resultJson)) return resultJson;
 
             return GetNotFoundRpcResult();
         }
 
-        public static Func<string, string, string, string, bool> RemoteMethodNotFoundCallback;
+        public delegate bool MethodNotFoundCallback(string methodName, string callInfoJson, string argumentJson, out string resultJson);
+
+        public static MethodNotFoundCallback RemoteMethodNotFoundCallback;
 
         private void ValidateAnonymousAvailability(RpcCallBehaviorAttribute callBehavior)
         {
