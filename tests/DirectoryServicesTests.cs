@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.DirectoryServices;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
 using TaldaNo.Connector.Core.DirectoryServices;
+using TaldaNo.Connector.Core.DirectoryServices.ActiveDirectory;
 using Xunit;
 
 namespace Security.Tests
@@ -133,6 +136,22 @@ namespace Security.Tests
             Exception e = Assert.Throws(expected, () => DirectoryObject.HandleComException(com, "LDAP://x"));
             Assert.Same(com, e.InnerException);
             Assert.False(DirectoryObject.HandleComException(new COMException("x", unchecked((int)0x80070005))));
+        }
+
+        // No domain controller answers here: Connect keeps the credentials, then fails to bind.
+        [Fact]
+        public void Forest_SerializesAndTakesAPasswordThatDiffersInCase()
+        {
+            ADForest forest = ADForest.CreateInstance("dc.corp.example");
+            using (var stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, forest);
+                stream.Position = 0;
+                Assert.IsType<ADForest>(new BinaryFormatter().Deserialize(stream));
+            }
+            Assert.ThrowsAny<Exception>(() => forest.Connect("u", "Secret"));
+            Assert.ThrowsAny<Exception>(() => forest.Connect("u", "secret"));
+            Assert.Equal("secret", forest.Password);
         }
 
         [Fact]

@@ -10,6 +10,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
     /// <summary>
     /// Abstract base configuration class.
     /// </summary>
+    [System.Serializable]
     public abstract class Configuration
     {
         #region Construction

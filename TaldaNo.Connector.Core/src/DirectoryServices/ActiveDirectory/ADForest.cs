@@ -720,6 +720,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices.ActiveDirectory
 			#endregion
 		}
 
+		[Serializable]
 		internal sealed class ADConfigurationData
 		{
 			#region Properties
@@ -1366,6 +1367,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices.ActiveDirectory
 			#endregion
 		}
 
+		[Serializable]
 		internal class ConfigurationImpl
 			: Configuration
 		{
@@ -1628,11 +1630,10 @@ namespace TaldaNo.Connector.Core.DirectoryServices.ActiveDirectory
 
 		public override void Connect(string userName, string password)
 		{
-			// Both checks ignore case, so a password that differs only in case does not count as a
-			// change and keeps the cached state.
+			// The user name is compared ignoring case, the password exactly.
 			if (String.Compare(userName, this.UserName, true) != 0
 				||
-				String.Compare(password, this.Password, true) != 0)
+				String.CompareOrdinal(password, this.Password) != 0)
 			{
 				// Empty strings are stored as null.
 				this.UserName = String.IsNullOrEmpty(userName) ? null : userName;
