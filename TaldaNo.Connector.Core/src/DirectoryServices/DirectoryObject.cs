@@ -679,7 +679,8 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 					ValueCollection collection = this.Properties[attrType];
 					// The naming attribute isn't written as an ordinary property. Its new value
 					// becomes an RDN that Rename applies after the other changes are saved.
-					// Example: for a class named by cn, the value Jo gives cn=Jo. Reading
+					// Example: for a class named by cn, the value Jo gives cn=Jo; the value is
+					// escaped as in CreateChild, so Doe, Jo gives cn=Doe\, Jo. Reading
 					// ClassType here needs objectClass and throws UnknownClassException without
 					// it.
 					if ( (attrType == AttributeType.Rdn) || (attrType == this.ClassType.RdnAttribute) )
@@ -689,7 +690,7 @@ namespace TaldaNo.Connector.Core.DirectoryServices
 						if (String.IsNullOrEmpty(newRdn))
 							throw new InvalidDataException();
 
-						newRdn = String.Format(CultureInfo.InvariantCulture, "{0}={1}", this.ClassType.RdnAttribute.AttributeName, newRdn);
+						newRdn = String.Format(CultureInfo.InvariantCulture, "{0}={1}", this.ClassType.RdnAttribute.AttributeName, EncodeDN(newRdn));
 					}
 					else if (collection.Count > 0)
 						InternalDirectoryEntry.Properties[attrType.AttributeName].Value = Convert.ChangeType(collection, attrType.NativeType, CultureInfo.CurrentCulture);
